@@ -792,6 +792,9 @@ namespace Album_Manager
 			{
 				// copy the file list
 				files = (string[])value.Clone();
+				// Paths from Mono's dialogs and drops use slashes; the import splits on backslashes.
+				for (int i = 0; i < files.Length; i++)
+					files[i] = PathString.convertFromUnixPath(files[i]);
 
 				// update the list view so the user can see it
 				UpdateFileList();

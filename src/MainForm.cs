@@ -1359,7 +1359,7 @@ namespace Album_Manager {
 					FileInfo fileInfo = new FileInfo(filePath);
 
 					if (fileInfo.Exists) {
-						pbAlbumThumb.Image = new Bitmap(filePath);
+						pbAlbumThumb.Image = new Bitmap(fileInfo.FullName);
 					}
 				} else {
 					if (pbAlbumThumb.Image != null) {
@@ -1392,7 +1392,7 @@ namespace Album_Manager {
 					FileInfo fileInfo = new FileInfo(filePath);
 
 					if (fileInfo.Exists) {
-						pbAlbumThumb.Image = new Bitmap(filePath);
+						pbAlbumThumb.Image = new Bitmap(fileInfo.FullName);
 					}
 				} else {
 					if (pbAlbumThumb.Image != null) {
@@ -2801,7 +2801,7 @@ namespace Album_Manager {
 			}
 
 			sound.StopMp3Thread();
-			RecordAudioForm recordAudioForm = new RecordAudioForm(lvItems.SelectedItems[0].Tag as Photo);
+			RecordAudioForm recordAudioForm = new RecordAudioForm(lvItems.SelectedItems[0].Tag);
 			recordAudioForm.ShowDialog();
 		}
 
@@ -2891,7 +2891,7 @@ namespace Album_Manager {
 			if (pbAlbumThumb.Image != null) {
 				pbAlbumThumb.Image.Dispose();
 			}
-			pbAlbumThumb.Image = new Bitmap(thumbFilePath);
+			pbAlbumThumb.Image = new Bitmap(new FileInfo(thumbFilePath).FullName);
 			// Setting this text fires tbThumbFile_TextChanged. That handler stores this same
 			// prefixed value on the selected album or collection.
 			tbThumbFile.Text = "thumbs\\" + thumbFile;
@@ -3046,7 +3046,7 @@ namespace Album_Manager {
 			if (fileInfo.Exists) {
 				ImageViewForm imageViewForm = new ImageViewForm();
 
-				imageViewForm.pbImage.Image = new Bitmap(filePath);
+				imageViewForm.pbImage.Image = new Bitmap(fileInfo.FullName);
 				imageViewForm.Size = imageViewForm.pbImage.Image.Size;
 				imageViewForm.Text = ((ModifierKeys & Keys.Control) != Keys.Control) ? photo.imagefile : photo.LargeImageURL();
 				imageViewForm.FormBorderStyle = FormBorderStyle.FixedSingle;

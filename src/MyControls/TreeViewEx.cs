@@ -1,0 +1,6 @@
+// PLACEHOLDER (issue 5)
+using System.Windows.Forms;
+namespace MyControls
+{
+	public class TreeViewEx : TreeView { }
+}

@@ -1,0 +1,10 @@
+// PLACEHOLDER
+using System.Windows.Forms;
+namespace Album_Manager
+{
+	public class ThumbListForm : Form
+	{
+		
+		public ThumbListForm(MainForm a) { }
+	}
+}
