@@ -1,0 +1,176 @@
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Album_Manager.Tests
+{
+	/// <summary>
+	/// Jobs 4, 5, 6, 9, 10, 17 and 18 through the main window.
+	/// </summary>
+	public class AlbumJobsTests
+	{
+		const string Gallery = @"<expose version=""2.1""><collection>
+	<collection><title>Trips</title></collection>
+	<album><title>A</title><contentxmlurl>a.xml</contentxmlurl></album>
+	<album><title>B</title><contentxmlurl>b.xml</contentxmlurl></album>
+</collection></expose>";
+
+		static MainForm ShowGallery(out string gallery)
+		{
+			gallery = TestUtil.NewGallery();
+			GalleryTests.WriteXml(gallery, "albums.xml", Gallery);
+			GalleryTests.WriteXml(gallery, "a.xml", @"<expose version=""2.1""><picture><title>one</title><image><url>a/1.jpg</url></image></picture>
+				<picture><title>two</title><date>2001</date><location>Rome</location><image><url>a/2.jpg</url></image></picture>
+				<picture><title>three</title><image><url>a/3.jpg</url></image></picture></expose>");
+			return TestUtil.ShowMainForm();
+		}
+
+		static void NewAlbumDialog(MainForm form, string button, string title)
+		{
+			TestUtil.OnDialog("NewAlbumForm", delegate(Form dialog)
+			{
+				TestUtil.Get<TextBox>(dialog, "txtAlbumTitle").Text = title;
+				TestUtil.Click(dialog, "btnCreate");
+				if (dialog.Visible) TestUtil.Click(dialog, "btnCancel");
+			});
+			TestUtil.Click(form, button);
+		}
+
+		[Fact]
+		public void NewAlbumsAndCollectionsGoWhereChosenAndNeedATitle()
+		{
+			string gallery;
+			MainForm form = ShowGallery(out gallery);
+			TreeNode trips = form.tvAlbums.Nodes[0];
+			form.tvAlbums.SelectedNode = trips;
+			NewAlbumDialog(form, "miAlbumNewAlbum", "Big Day");
+			Assert.Equal("album_trips_big_day.xml", (trips.Nodes[0].Tag as Album).xmlfile);
+			Assert.Same(trips.Nodes[0], form.tvAlbums.SelectedNode);
+
+			// From an album inside Trips the new collection goes into Trips too.
+			NewAlbumDialog(form, "btnAddCollection", "Inner");
+			Assert.Equal("Inner", (trips.Nodes[1].Tag as AlbumCollection).title);
+
+			NewAlbumDialog(form, "btnAddAlbum", "");
+			Assert.Equal(2, trips.Nodes.Count);
+			Assert.Equal(3, form.tvAlbums.Nodes.Count);
+			GalleryTests.CloseWithoutSaving(form);
+		}
+
+		[Fact]
+		public void RemoveAndRenameAlbumsAndEditTheirFields()
+		{
+			string gallery;
+			MainForm form = ShowGallery(out gallery);
+			TreeNode b = form.tvAlbums.Nodes[2];
+			form.tvAlbums.SelectedNode = b;
+			TestUtil.Call(form, "tvAlbums_AfterLabelEdit", form.tvAlbums, new NodeLabelEditEventArgs(b, "Bee"));
+			Assert.Equal("Bee", (b.Tag as Album).title);
+
+			TestUtil.Get<TextBox>(form, "tbAlbumXMLFile").Text = "bee.xml";
+			TestUtil.Get<TextBox>(form, "tbAlbumDescription").Text = "About bee";
+			TextBox thumb = TestUtil.Get<TextBox>(form, "tbThumbFile");
+			PictureBox pbThumb = TestUtil.Get<PictureBox>(form, "pbAlbumThumb");
+			thumb.Text = "thumbs\\bee.jpg";
+			Assert.Null(pbThumb.Image);
+			ImageProc.SaveImageAsJPEG(new Bitmap(88, 56), gallery + "/img/thumbs/bee.jpg", 80);
+			thumb.Text = "thumbs\\bee.jpg ";
+			thumb.Text = "thumbs\\bee.jpg";
+			Assert.NotNull(pbThumb.Image);
+
+			form.tvAlbums.SelectedNode = form.tvAlbums.Nodes[1];
+			TestUtil.Click(form, "btnRemoveAlbum");
+			TestUtil.Click(form, "miFileSave");
+			string albums = File.ReadAllText(gallery + "/xml/albums.xml");
+			Assert.DoesNotContain("<title>A</title>", albums);
+			Assert.Contains("<title>Bee</title><description>About bee</description><thumb><url>thumbs/bee.jpg</url></thumb><contentxmlurl>bee.xml</contentxmlurl>",
+				albums.Replace("\t", "").Replace("\r", "").Replace("\n", ""));
+			Assert.True(File.Exists(gallery + "/xml/bee.xml"));
+			GalleryTests.CloseWithoutSaving(form);
+		}
+
+		[Fact]
+		public void ItemsAreRemovedMovedToAnotherAlbumAndGetValuesAppliedToAll()
+		{
+			string gallery;
+			MainForm form = ShowGallery(out gallery);
+			form.tvAlbums.SelectedNode = form.tvAlbums.Nodes[1];
+			Album a = form.selectedAlbum;
+			form.lvItems.Items[1].Selected = true;
+			Application.DoEvents();
+			TestUtil.Click(form, "miDuplicateDate");
+			TestUtil.Click(form, "miDuplicateLocation");
+			TestUtil.Click(form, "miDuplicateTitle");
+			foreach (Photo photo in a.items)
+			{
+				Assert.Equal(new string[] { "two", "2001", "Rome" }, new string[] { photo.title, photo.date, photo.location });
+			}
+			Assert.Equal("Rome", form.lvItems.Items[2].SubItems[2].Text);
+
+			form.lvItems.Items[0].Selected = true;
+			Application.DoEvents();
+			TestUtil.Click(form, "miItemRemove");
+			Assert.Single(a.items);
+			Assert.Equal("a\\3.jpg", (a.items[0] as Photo).imagefile);
+
+			// Dragging the last row onto album B moves it there.
+			TreeNode b = form.tvAlbums.Nodes[2];
+			form.lvItems.Items[0].Selected = true;
+			Point target = form.tvAlbums.PointToScreen(new Point(b.Bounds.Left + 2, b.Bounds.Top + 2));
+			DataObject data = new DataObject(form.lvItems.Items[0]);
+			TestUtil.Call(form, "tvAlbums_DragDrop", form.tvAlbums, new DragEventArgs(data, 0, target.X, target.Y, DragDropEffects.Move, DragDropEffects.Move));
+			Assert.Empty(a.items);
+			Assert.Equal("a\\3.jpg", ((b.Tag as Album).items[0] as Photo).imagefile);
+			GalleryTests.CloseWithoutSaving(form);
+		}
+
+		static void DragNode(MainForm form, TreeNode moved, TreeNode target, int yInRow)
+		{
+			Point screen = form.tvAlbums.PointToScreen(new Point(target.Bounds.Left + 4, target.Bounds.Top + yInRow));
+			Cursor.Position = screen;
+			TestUtil.WaitFor(delegate { return Cursor.Position == screen; }, 1000);
+			DragEventArgs e = new DragEventArgs(new DataObject(moved), 0, screen.X, screen.Y, DragDropEffects.Move, DragDropEffects.Move);
+			TestUtil.Call(form, "tvAlbums_DragOver", form.tvAlbums, e);
+			TestUtil.Call(form, "tvAlbums_DragDrop", form.tvAlbums, e);
+		}
+
+		[Fact]
+		public void TreeNodesAreReorderedAndNestedByDragging()
+		{
+			string gallery;
+			MainForm form = ShowGallery(out gallery);
+			TreeNode trips = form.tvAlbums.Nodes[0];
+			// B onto the upper half of A: before A.
+			DragNode(form, form.tvAlbums.Nodes[2], form.tvAlbums.Nodes[1], 1);
+			Assert.Equal(new string[] { "Trips", "B", "A" }, new string[] { form.tvAlbums.Nodes[0].Text, form.tvAlbums.Nodes[1].Text, form.tvAlbums.Nodes[2].Text });
+
+			// A onto the middle of the empty collection: into it.
+			DragNode(form, form.tvAlbums.Nodes[2], trips, trips.Bounds.Height / 2);
+			Assert.Equal("A", trips.Nodes[0].Text);
+			Assert.Equal(2, form.tvAlbums.Nodes.Count);
+
+			// The collection onto its own child: nothing moves.
+			DragNode(form, trips, trips.Nodes[0], 1);
+			Assert.Equal("A", form.tvAlbums.Nodes[0].Nodes[0].Text);
+			Assert.Equal(2, form.tvAlbums.Nodes.Count);
+			GalleryTests.CloseWithoutSaving(form);
+		}
+
+		[Fact]
+		public void QuittingAsksToSave()
+		{
+			string gallery;
+			MainForm form = ShowGallery(out gallery);
+			TestUtil.AnswerMessageBox(DialogResult.Cancel);
+			TestUtil.Click(form, "miFileQuit");
+			Assert.True(form.Visible);
+
+			TestUtil.AnswerMessageBox(DialogResult.Yes);
+			form.Close();
+			Assert.False(form.Visible);
+			Assert.Contains("<contentnumber>3</contentnumber>", File.ReadAllText(gallery + "/xml/albums.xml"));
+			Assert.True(File.Exists(new DirectoryInfo(Application.UserAppDataPath).Parent.FullName + "/preferences.xml"));
+		}
+	}
+}
