@@ -1,0 +1,191 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Album_Manager.Tests
+{
+	public class VideoTests
+	{
+		// A small FLV: header, then one script tag holding onMetaData with width, height and videodatarate.
+		static string WriteFlv(string path, int width, int height, double kbps)
+		{
+			MemoryStream data = new MemoryStream();
+			Action<byte[]> put = b => data.Write(b, 0, b.Length);
+			Action<string> key = s => { put(new byte[] { 0, (byte)s.Length }); put(Encoding.ASCII.GetBytes(s)); };
+			Action<string, double> number = (s, v) =>
+			{
+				key(s);
+				data.WriteByte(0);
+				byte[] b = BitConverter.GetBytes(v);
+				Array.Reverse(b);
+				put(b);
+			};
+			data.WriteByte(2);
+			key("onMetaData");
+			put(new byte[] { 8, 0, 0, 0, 3 });
+			number("width", width);
+			number("height", height);
+			number("videodatarate", kbps);
+			put(new byte[] { 0, 0, 9 });
+			int size = (int)data.Length;
+
+			MemoryStream flv = new MemoryStream();
+			flv.Write(new byte[] { (byte)'F', (byte)'L', (byte)'V', 1, 5, 0, 0, 0, 9, 0, 0, 0, 0 }, 0, 13);
+			flv.Write(new byte[] { 18, 0, (byte)(size >> 8), (byte)size, 0, 0, 0, 0, 0, 0, 0 }, 0, 11);
+			data.WriteTo(flv);
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			File.WriteAllBytes(path, flv.ToArray());
+			return path;
+		}
+
+		// A gallery with one album "Album"; items is the album's content XML.
+		static string NewGalleryWithAlbum(string items)
+		{
+			string gallery = TestUtil.NewGallery();
+			Directory.CreateDirectory(Path.Combine(gallery, "xml"));
+			File.WriteAllText(Path.Combine(gallery, "xml/albums.xml"), "<expose version=\"2.1\"><collection><album><title>Album</title><contentxmlurl>album.xml</contentxmlurl></album></collection></expose>");
+			File.WriteAllText(Path.Combine(gallery, "xml/album.xml"), "<expose version=\"2.1\">" + items + "</expose>");
+			return gallery;
+		}
+
+		// Picks fileName in Mono's file dialog (a CommonDialog.DialogForm) and presses its Open button.
+		static void OnFileDialog(string fileName)
+		{
+			TestUtil.OnDialog("DialogForm", form =>
+			{
+				FileDialog dialog = TestUtil.Get<FileDialog>(form, "owner");
+				((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog)).Text = fileName;
+				typeof(FileDialog).GetMethod("OnClickOpenSaveButton", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new object[] { null, EventArgs.Empty });
+			});
+		}
+
+		// Runs answer on the dialog, keeping what it throws for the test to rethrow.
+		static void OnDialogSafe(string typeName, Exception[] error, Action<Form> answer)
+		{
+			TestUtil.OnDialog(typeName, form =>
+			{
+				try
+				{
+					answer(form);
+				}
+				catch (Exception e)
+				{
+					error[0] = e;
+					form.Close();
+				}
+			});
+		}
+
+		static void Close(MainForm main)
+		{
+			TestUtil.Set(main, "askToSaveBeforeExit", false);
+			main.Close();
+		}
+
+		[Fact]
+		public void ImportVideoAddsVideoWithStreamToSelectedAlbum()
+		{
+			string gallery = NewGalleryWithAlbum("");
+			string source = WriteFlv(gallery + "-src/clip.flv", 320, 240, 399.6);
+			MainForm main = TestUtil.ShowMainForm();
+			Exception[] error = new Exception[1];
+			string info = null;
+			OnFileDialog(source);
+			OnDialogSafe("ImportVideoForm", error, form =>
+			{
+				info = TestUtil.Get<Label>(form, "lblVideoInfo").Text;
+				TestUtil.Click(form, "btnImport");
+			});
+			TestUtil.Click(main, "miFileImportVideo");
+			Close(main);
+			if (error[0] != null) throw error[0];
+
+			Assert.Equal("320 x 240  @ 400 kbps", info);
+			Album album = main.selectedAlbum;
+			Video video = Assert.IsType<Video>(Assert.Single(album.items));
+			Assert.Equal("clip", video.title);
+			VideoStream stream = Assert.IsType<VideoStream>(Assert.Single(video.streams));
+			Assert.Equal(400, stream.bitrate);
+			Assert.Equal("album\\clip.flv", stream.file);
+			Assert.Equal(File.ReadAllBytes(source), File.ReadAllBytes(Path.Combine(gallery, "img/album/clip.flv")));
+		}
+
+		[Fact]
+		public void PreviewListsAddsRemovesStreamsAndCapturesThumb()
+		{
+			string gallery = NewGalleryWithAlbum("<video><title>clip</title><video><stream bitrate=\"400\"><url>album/clip.flv</url></stream></video></video>");
+			WriteFlv(Path.Combine(gallery, "img/album/clip.flv"), 320, 240, 400);
+			string other = WriteFlv(gallery + "-src/hi.flv", 640, 480, 800);
+			MainForm main = TestUtil.ShowMainForm();
+			ListView items = TestUtil.Get<ListView>(main, "lvItems");
+			items.Items[0].Selected = true;
+			Application.DoEvents();
+			Video video = (Video)items.Items[0].Tag;
+
+			Exception[] error = new Exception[1];
+			string[] listed = null, refused = null, afterAdd = null;
+			string defaultDest = null;
+			int streamsAfterAdd = 0;
+			OnDialogSafe("VideoPreviewForm", error, preview =>
+			{
+				ComboBox streams = TestUtil.Get<ComboBox>(preview, "cmbStreams");
+				listed = new string[] { streams.Text, TestUtil.Get<Label>(preview, "lblVideoInfo").Text };
+
+				refused = TestUtil.AnswerMessageBox(DialogResult.OK);
+				TestUtil.Click(preview, "btnRemoveStream");
+
+				OnFileDialog(other);
+				OnDialogSafe("AddVideoStreamForm", error, form =>
+				{
+					defaultDest = TestUtil.Get<TextBox>(form, "txtDestFile").Text;
+					TestUtil.Click(form, "btnAdd");
+				});
+				TestUtil.Click(preview, "btnAddStream");
+				streamsAfterAdd = video.streams.Count;
+				afterAdd = new string[] { streams.Items[0].ToString(), streams.Items[1].ToString() };
+
+				// With two streams, removing the selected one is allowed.
+				streams.SelectedIndex = 1;
+				TestUtil.Click(preview, "btnRemoveStream");
+
+				OnDialogSafe("CreateVideoThumbForm", error, form => TestUtil.Click(form, "btnCreateThumb"));
+				TestUtil.Click(preview, "btnCapture");
+				preview.Close();
+			});
+			TestUtil.Click(main, "btnPreviewVideo");
+			Close(main);
+			if (error[0] != null) throw error[0];
+
+			Assert.Equal(new string[] { "400 kbps", "320 x 240  @ 400 kbps" }, listed);
+			Assert.Contains("only video stream", refused[0]);
+			Assert.Equal("album/hi.flv", defaultDest);
+			Assert.Equal(2, streamsAfterAdd);
+			Assert.Equal(new string[] { "400 kbps", "800 kbps" }, afterAdd);
+			Assert.True(File.Exists(Path.Combine(gallery, "img/album/hi.flv")));
+			Assert.Equal("album/clip.flv", Assert.IsType<VideoStream>(Assert.Single(video.streams)).file);
+
+			Assert.Equal("album\\_th_clip.jpg", video.thumbfile);
+			System.Drawing.Image.FromFile(Path.Combine(gallery, "img/album/_th_clip.jpg")).Dispose();
+		}
+
+		[Fact]
+		public void CancelledAddStreamLeavesVideoAndFolderAlone()
+		{
+			string gallery = TestUtil.NewGallery();
+			string source = WriteFlv(gallery + "-src/hi.flv", 640, 480, 800);
+			Video video = new Video();
+			VideoStream first = new VideoStream();
+			first.file = "Trips\\Album\\clip.flv";
+			video.AddStream(first);
+			AddVideoStreamForm form = new AddVideoStreamForm(source, video);
+			Assert.Equal("Trips\\Album\\hi.flv", TestUtil.Get<TextBox>(form, "txtDestFile").Text);
+			TestUtil.OnDialog("AddVideoStreamForm", f => TestUtil.Click(f, "btnCancel"));
+			Assert.Equal(DialogResult.Cancel, form.ShowDialog());
+			Assert.Single(video.streams);
+			Assert.False(Directory.Exists(Path.Combine(gallery, "img/Trips")));
+		}
+	}
+}
