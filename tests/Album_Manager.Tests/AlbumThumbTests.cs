@@ -1,0 +1,104 @@
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using Album_Manager;
+using Xunit;
+
+namespace Album_Manager.Tests
+{
+	public class AlbumThumbTests
+	{
+		// A gallery with album "Trip" holding photo trip\a.jpg: 300x100, red sides, green middle third.
+		private static MainForm OpenTrip(out string gallery)
+		{
+			gallery = TestUtil.NewGallery();
+			Directory.CreateDirectory(gallery + "/xml");
+			Directory.CreateDirectory(gallery + "/img/trip");
+			File.WriteAllText(gallery + "/xml/albums.xml", "<expose version=\"2.1\"><collection><album><title>Trip</title>" +
+				"<contentxmlurl>album_trip.xml</contentxmlurl></album></collection></expose>");
+			File.WriteAllText(gallery + "/xml/album_trip.xml", "<expose version=\"2.1\"><picture><title>a</title>" +
+				"<image><url>trip\\a.jpg</url></image></picture></expose>");
+			using (Bitmap image = new Bitmap(300, 100))
+			using (Graphics g = Graphics.FromImage(image))
+			{
+				g.Clear(Color.Red);
+				g.FillRectangle(Brushes.Lime, 100, 0, 100, 100);
+				ImageProc.SaveImageAsJPEG(image, gallery + "/img/trip/a.jpg", 95);
+			}
+			MainForm form = TestUtil.ShowMainForm();
+			TestUtil.Set(form, "askToSaveBeforeExit", false);
+			return form;
+		}
+
+		private static Bitmap Load(string path)
+		{
+			using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
+			{
+				return new Bitmap(Image.FromStream(fs));
+			}
+		}
+
+		[Fact]
+		public void CreateAlbumThumbCropsCentreAndAssignsIt()
+		{
+			string gallery;
+			MainForm form = OpenTrip(out gallery);
+			ListView lvItems = TestUtil.Get<ListView>(form, "lvItems");
+			lvItems.Items[0].Selected = true;
+			Assert.True(TestUtil.WaitFor(() => TestUtil.Get<object>(form, "selectedItem") != null, 2000));
+			string defaultName = null;
+			TestUtil.OnDialog("CreateAlbumThumbForm", delegate(Form dialog)
+			{
+				defaultName = TestUtil.Get<TextBox>(dialog, "txtThumbFile").Text;
+				TestUtil.Get<NumericUpDown>(dialog, "numWidth").Value = 40;
+				TestUtil.Get<NumericUpDown>(dialog, "numHeight").Value = 40;
+				TestUtil.Click(dialog, "btnCreateThumb");
+			});
+			TestUtil.Click(form, "miCreateAlbumThumb");
+
+			Assert.Equal("a.jpg", defaultName);
+			using (Bitmap thumb = Load(gallery + "/img/thumbs/a.jpg"))
+			{
+				Assert.Equal(new Size(40, 40), thumb.Size);
+				// Only the green middle 100x100 is taken, so even the corners are green.
+				foreach (Point p in new Point[] { new Point(1, 1), new Point(38, 38) })
+				{
+					Color c = thumb.GetPixel(p.X, p.Y);
+					Assert.True(c.G > 200 && c.R < 60, c.ToString());
+				}
+			}
+			Assert.Equal("thumbs\\a.jpg", TestUtil.Get<Album>(form, "selectedAlbum").thumbfile);
+			Assert.Equal("thumbs\\a.jpg", TestUtil.Get<TextBox>(form, "tbThumbFile").Text);
+			form.Close();
+		}
+
+		[Fact]
+		public void ThumbListChoiceIsAssigned()
+		{
+			string gallery;
+			MainForm form = OpenTrip(out gallery);
+			using (Bitmap image = new Bitmap(88, 56))
+			{
+				ImageProc.SaveImageAsJPEG(image, gallery + "/img/thumbs/b.jpg", 80);
+				ImageProc.SaveImageAsJPEG(image, gallery + "/img/thumbs/c.jpg", 80);
+			}
+			int count = 0;
+			TestUtil.OnDialog("ThumbListForm", delegate(Form dialog)
+			{
+				ListView lvThumbs = TestUtil.Get<ListView>(dialog, "lvThumbs");
+				count = lvThumbs.Items.Count;
+				foreach (ListViewItem item in lvThumbs.Items)
+				{
+					item.Selected = item.Text == "c.jpg";
+				}
+				TestUtil.Click(dialog, "btnAssign");
+			});
+			TestUtil.Click(form, "btnAssignThumbnail");
+
+			Assert.Equal(2, count);
+			Assert.Equal("thumbs\\c.jpg", TestUtil.Get<Album>(form, "selectedAlbum").thumbfile);
+			Assert.NotNull(TestUtil.Get<PictureBox>(form, "pbAlbumThumb").Image);
+			form.Close();
+		}
+	}
+}
