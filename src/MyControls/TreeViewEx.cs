@@ -1,6 +1,11 @@
-// PLACEHOLDER (issue 5)
 using System.Windows.Forms;
+
 namespace MyControls
 {
-	public class TreeViewEx : TreeView { }
+	/// <summary>
+	/// The albums tree. MainForm uses only TreeView's own members.
+	/// </summary>
+	public class TreeViewEx : TreeView
+	{
+	}
 }
