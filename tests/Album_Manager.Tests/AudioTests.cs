@@ -10,15 +10,10 @@ namespace Album_Manager.Tests
 		private string lame = Path.Combine(Application.StartupPath, "lame.exe");
 		private bool placedLame;
 
-		// Under the test host, Application.StartupPath is the host's folder and the program runs
-		// from a shadow copy: lame.exe and libwinmm.so are put where the program looks for them.
+		// Under the test host, Application.StartupPath is the host's folder: lame.exe is put where
+		// the program looks for it.
 		public AudioTests()
 		{
-			string winmm = Path.Combine(Path.GetDirectoryName(typeof(Sound).Assembly.Location), "libwinmm.so");
-			if (!File.Exists(winmm))
-			{
-				File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libwinmm.so"), winmm);
-			}
 			placedLame = !File.Exists(lame);
 			if (placedLame)
 			{
