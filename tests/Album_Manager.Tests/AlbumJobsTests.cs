@@ -19,8 +19,8 @@ namespace Album_Manager.Tests
 		static MainForm ShowGallery(out string gallery)
 		{
 			gallery = TestUtil.NewGallery();
-			GalleryTests.WriteXml(gallery, "albums.xml", Gallery);
-			GalleryTests.WriteXml(gallery, "a.xml", @"<expose version=""2.1""><picture><title>one</title><image><url>a/1.jpg</url></image></picture>
+			TestUtil.WriteXml(gallery, "albums.xml", Gallery);
+			TestUtil.WriteXml(gallery, "a.xml", @"<expose version=""2.1""><picture><title>one</title><image><url>a/1.jpg</url></image></picture>
 				<picture><title>two</title><date>2001</date><location>Rome</location><image><url>a/2.jpg</url></image></picture>
 				<picture><title>three</title><image><url>a/3.jpg</url></image></picture></expose>");
 			return TestUtil.ShowMainForm();
@@ -55,7 +55,7 @@ namespace Album_Manager.Tests
 			NewAlbumDialog(form, "btnAddAlbum", "");
 			Assert.Equal(2, trips.Nodes.Count);
 			Assert.Equal(3, form.tvAlbums.Nodes.Count);
-			GalleryTests.CloseWithoutSaving(form);
+			TestUtil.CloseWithoutSaving(form);
 		}
 
 		[Fact]
@@ -87,7 +87,7 @@ namespace Album_Manager.Tests
 			Assert.Contains("<title>Bee</title><description>About bee</description><thumb><url>thumbs/bee.jpg</url></thumb><contentxmlurl>bee.xml</contentxmlurl>",
 				albums.Replace("\t", "").Replace("\r", "").Replace("\n", ""));
 			Assert.True(File.Exists(gallery + "/xml/bee.xml"));
-			GalleryTests.CloseWithoutSaving(form);
+			TestUtil.CloseWithoutSaving(form);
 		}
 
 		[Fact]
@@ -122,7 +122,7 @@ namespace Album_Manager.Tests
 			TestUtil.Call(form, "tvAlbums_DragDrop", form.tvAlbums, new DragEventArgs(data, 0, target.X, target.Y, DragDropEffects.Move, DragDropEffects.Move));
 			Assert.Empty(a.items);
 			Assert.Equal("a\\3.jpg", ((b.Tag as Album).items[0] as Photo).imagefile);
-			GalleryTests.CloseWithoutSaving(form);
+			TestUtil.CloseWithoutSaving(form);
 		}
 
 		static void DragNode(MainForm form, TreeNode moved, TreeNode target, int yInRow)
@@ -154,7 +154,7 @@ namespace Album_Manager.Tests
 			DragNode(form, trips, trips.Nodes[0], 1);
 			Assert.Equal("A", form.tvAlbums.Nodes[0].Nodes[0].Text);
 			Assert.Equal(2, form.tvAlbums.Nodes.Count);
-			GalleryTests.CloseWithoutSaving(form);
+			TestUtil.CloseWithoutSaving(form);
 		}
 
 		[Fact]

@@ -8,16 +8,12 @@ namespace Album_Manager.Tests
 {
 	public class AlbumThumbTests
 	{
-		// A gallery with album "Trip" holding photo trip\a.jpg: 300x100, red sides, green middle third.
-		private static MainForm OpenTrip(out string gallery)
+		const string TripPhoto = "<picture><title>a</title><image><url>trip\\a.jpg</url></image></picture>";
+
+		// Photo trip\a.jpg of album "Trip": 300x100, red sides, green middle third.
+		private static void SaveTripPhoto(string gallery)
 		{
-			gallery = TestUtil.NewGallery();
-			Directory.CreateDirectory(gallery + "/xml");
 			Directory.CreateDirectory(gallery + "/img/trip");
-			File.WriteAllText(gallery + "/xml/albums.xml", "<expose version=\"2.1\"><collection><album><title>Trip</title>" +
-				"<contentxmlurl>album_trip.xml</contentxmlurl></album></collection></expose>");
-			File.WriteAllText(gallery + "/xml/album_trip.xml", "<expose version=\"2.1\"><picture><title>a</title>" +
-				"<image><url>trip\\a.jpg</url></image></picture></expose>");
 			using (Bitmap image = new Bitmap(300, 100))
 			using (Graphics g = Graphics.FromImage(image))
 			{
@@ -25,9 +21,6 @@ namespace Album_Manager.Tests
 				g.FillRectangle(Brushes.Lime, 100, 0, 100, 100);
 				ImageProc.SaveImageAsJPEG(image, gallery + "/img/trip/a.jpg", 95);
 			}
-			MainForm form = TestUtil.ShowMainForm();
-			TestUtil.Set(form, "askToSaveBeforeExit", false);
-			return form;
 		}
 
 		private static Bitmap Load(string path)
@@ -42,7 +35,8 @@ namespace Album_Manager.Tests
 		public void CreateAlbumThumbCropsCentreAndAssignsIt()
 		{
 			string gallery;
-			MainForm form = OpenTrip(out gallery);
+			MainForm form = TestUtil.ShowAlbum("Trip", TripPhoto, out gallery);
+			SaveTripPhoto(gallery);
 			ListView lvItems = TestUtil.Get<ListView>(form, "lvItems");
 			lvItems.Items[0].Selected = true;
 			Assert.True(TestUtil.WaitFor(() => TestUtil.Get<object>(form, "selectedItem") != null, 2000));
@@ -76,7 +70,8 @@ namespace Album_Manager.Tests
 		public void ThumbListChoiceIsAssigned()
 		{
 			string gallery;
-			MainForm form = OpenTrip(out gallery);
+			MainForm form = TestUtil.ShowAlbum("Trip", TripPhoto, out gallery);
+			SaveTripPhoto(gallery);
 			using (Bitmap image = new Bitmap(88, 56))
 			{
 				ImageProc.SaveImageAsJPEG(image, gallery + "/img/thumbs/b.jpg", 80);

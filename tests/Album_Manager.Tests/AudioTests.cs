@@ -29,21 +29,15 @@ namespace Album_Manager.Tests
 			}
 		}
 
-		// A gallery whose one album holds a photo (trips\p.jpg) and a video (first stream clips/v.flv).
-		private static MainForm ShowGallery(out string gallery)
+		// Album A's photo (trips\p.jpg) and video (first stream clips/v.flv).
+		const string Items = "<picture><title>P</title><image><url>trips/p.jpg</url></image></picture>" +
+			"<video><title>V</title><video><stream bitrate=\"300\"><url>clips/v.flv</url></stream></video></video>";
+
+		// The items' folders, where recordings go.
+		private static void MakeItemFolders(string gallery)
 		{
-			gallery = TestUtil.NewGallery();
-			Directory.CreateDirectory(Path.Combine(gallery, "xml"));
 			Directory.CreateDirectory(Path.Combine(gallery, "img", "trips"));
 			Directory.CreateDirectory(Path.Combine(gallery, "img", "clips"));
-			File.WriteAllText(Path.Combine(gallery, "xml", "albums.xml"),
-				"<expose version=\"2.1\"><collection><album><title>A</title><contentxmlurl>album_a.xml</contentxmlurl></album></collection></expose>");
-			File.WriteAllText(Path.Combine(gallery, "xml", "album_a.xml"),
-				"<expose version=\"2.1\"><picture><title>P</title><image><url>trips/p.jpg</url></image></picture>" +
-				"<video><title>V</title><video><stream bitrate=\"300\"><url>clips/v.flv</url></stream></video></video></expose>");
-			MainForm form = TestUtil.ShowMainForm();
-			TestUtil.Set(form, "askToSaveBeforeExit", false);
-			return form;
 		}
 
 		private static void Select(MainForm form, int row)
@@ -68,7 +62,8 @@ namespace Album_Manager.Tests
 		public void RecordingMakesAnMp3ThatPlaysAndIsRemoved()
 		{
 			string gallery;
-			MainForm form = ShowGallery(out gallery);
+			MainForm form = TestUtil.ShowAlbum("A", Items, out gallery);
+			MakeItemFolders(gallery);
 			Select(form, 0);
 			Record(form);
 
@@ -94,7 +89,8 @@ namespace Album_Manager.Tests
 		public void VideoAudioGoesBesideItsFirstStream()
 		{
 			string gallery;
-			MainForm form = ShowGallery(out gallery);
+			MainForm form = TestUtil.ShowAlbum("A", Items, out gallery);
+			MakeItemFolders(gallery);
 			Select(form, 1);
 			Record(form);
 
@@ -107,7 +103,8 @@ namespace Album_Manager.Tests
 		public void WithoutLameRecordingShowsMissingAudioEncoderForm()
 		{
 			string gallery;
-			MainForm form = ShowGallery(out gallery);
+			MainForm form = TestUtil.ShowAlbum("A", Items, out gallery);
+			MakeItemFolders(gallery);
 			Select(form, 0);
 			File.Move(lame, lame + ".away");
 			try

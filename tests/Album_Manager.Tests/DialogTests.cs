@@ -17,25 +17,15 @@ namespace Album_Manager.Tests
 			}
 		}
 
-		// A gallery with album "Trip" holding photo trip\a.jpg (40x30) and its small copy.
-		static string GalleryWithPhoto()
+		const string TripPhoto = "<picture><title>a</title><image><url>trip/a.jpg</url></image></picture>";
+
+		// Photo trip\a.jpg of album "Trip" (40x30) and its small copy.
+		static void SaveTripPhoto(string gallery)
 		{
-			string gallery = TestUtil.NewGallery();
-			string xml = Path.Combine(gallery, "xml");
 			string trip = Path.Combine(gallery, "img", "trip");
-			Directory.CreateDirectory(xml);
 			Directory.CreateDirectory(trip);
-			File.WriteAllText(Path.Combine(xml, "albums.xml"), "<expose version=\"2.1\"><collection><album><title>Trip</title><contentxmlurl>album_trip.xml</contentxmlurl></album></collection></expose>");
-			File.WriteAllText(Path.Combine(xml, "album_trip.xml"), "<expose version=\"2.1\"><picture><title>a</title><image><url>trip/a.jpg</url></image></picture></expose>");
 			SaveImage(Path.Combine(trip, "a.jpg"), 40, 30);
 			SaveImage(Path.Combine(trip, "_sm_a.jpg"), 20, 15);
-			return gallery;
-		}
-
-		static void CloseMain(MainForm form)
-		{
-			TestUtil.Set(form, "askToSaveBeforeExit", false);
-			form.Close();
 		}
 
 		[Fact]
@@ -62,19 +52,20 @@ namespace Album_Manager.Tests
 			Assert.True(Directory.Exists(Path.Combine(gallery, "xml")));
 			Assert.True(Directory.Exists(Path.Combine(gallery, "img", "thumbs")));
 			Assert.Contains(gallery, form.Text);
-			CloseMain(form);
+			TestUtil.CloseWithoutSaving(form);
 		}
 
 		[Fact]
 		public void ImageFolderBrowserIsSingleAndItsDragImportsImages()
 		{
-			string gallery = GalleryWithPhoto();
+			string gallery;
+			MainForm form = TestUtil.ShowAlbum("Trip", TripPhoto, out gallery);
+			SaveTripPhoto(gallery);
 			string source = Path.Combine(gallery, "source");
 			Directory.CreateDirectory(source);
 			SaveImage(Path.Combine(source, "b.jpg"), 30, 20);
 			SaveImage(Path.Combine(source, "c.JPEG"), 20, 30);
 			File.WriteAllText(Path.Combine(source, "notes.txt"), "not an image");
-			MainForm form = TestUtil.ShowMainForm();
 
 			TestUtil.Click(form, "miToolsImageFolderBrowser");
 			ImageFolderBrowserForm browser = TestUtil.Get<ImageFolderBrowserForm>(form, "imageFolderBrowserForm");
@@ -108,14 +99,15 @@ namespace Album_Manager.Tests
 			Assert.NotNull(next);
 			Assert.NotSame(browser, next);
 			next.Close();
-			CloseMain(form);
+			form.Close();
 		}
 
 		[Fact]
 		public void DoubleClickOnSmallPhotoShowsTheImage()
 		{
-			GalleryWithPhoto();
-			MainForm form = TestUtil.ShowMainForm();
+			string gallery;
+			MainForm form = TestUtil.ShowAlbum("Trip", TripPhoto, out gallery);
+			SaveTripPhoto(gallery);
 			TestUtil.Get<ListView>(form, "lvItems").Items[0].Selected = true;
 			Size shown = Size.Empty;
 			string title = null;
@@ -129,7 +121,7 @@ namespace Album_Manager.Tests
 
 			Assert.Equal(new Size(40, 30), shown);
 			Assert.Equal("trip\\a.jpg", title);
-			CloseMain(form);
+			form.Close();
 		}
 	}
 }

@@ -24,37 +24,25 @@ namespace Album_Manager.Tests
 		<thumb><url>trips/paris/_th_boat.jpg</url></thumb></video>
 </expose>";
 
-		public static void WriteXml(string gallery, string file, string xml)
-		{
-			Directory.CreateDirectory(gallery + "/xml");
-			File.WriteAllText(gallery + "/xml/" + file, xml);
-		}
-
-		public static void CloseWithoutSaving(MainForm form)
-		{
-			TestUtil.Set(form, "askToSaveBeforeExit", false);
-			form.Close();
-		}
-
 		[Fact]
 		public void Gallery21LoadsIntoTreeAndItemsAndSavesBackTheSame()
 		{
 			string gallery = TestUtil.NewGallery();
-			WriteXml(gallery, "albums.xml", Albums21);
-			WriteXml(gallery, "album_trips_paris.xml", Paris21);
+			TestUtil.WriteXml(gallery, "albums.xml", Albums21);
+			TestUtil.WriteXml(gallery, "album_trips_paris.xml", Paris21);
 			Directory.CreateDirectory(gallery + "/img/thumbs");
 			ImageProc.SaveImageAsJPEG(new Bitmap(88, 56), gallery + "/img/thumbs/paris.jpg", 80);
 
 			MainForm form = TestUtil.ShowMainForm();
 			string[] saved = CheckLoaded(form, gallery);
 			TestUtil.Click(form, "miFileSave");
-			CloseWithoutSaving(form);
+			TestUtil.CloseWithoutSaving(form);
 
 			Assert.Contains("version=\"2.1\"", File.ReadAllText(gallery + "/xml/albums.xml"));
 			Assert.Contains("<contentnumber>2</contentnumber>", File.ReadAllText(gallery + "/xml/albums.xml"));
 			form = TestUtil.ShowMainForm();
 			Assert.Equal(saved, CheckLoaded(form, gallery));
-			CloseWithoutSaving(form);
+			TestUtil.CloseWithoutSaving(form);
 		}
 
 		static string[] CheckLoaded(MainForm form, string gallery)
@@ -94,9 +82,9 @@ namespace Album_Manager.Tests
 		public void OlderLayoutsLoadByTheirOwnRules()
 		{
 			string gallery = TestUtil.NewGallery();
-			WriteXml(gallery, "albums.xml", @"<expose><collection><collection label=""Old"" thumb=""t/old.jpg"">
+			TestUtil.WriteXml(gallery, "albums.xml", @"<expose><collection><collection label=""Old"" thumb=""t/old.jpg"">
 				<album label=""First"" thumb=""t/first.jpg""><desc>Words</desc><slidesxml>first.xml</slidesxml></album></collection></collection></expose>");
-			WriteXml(gallery, "first.xml", @"<expose><picture><caption>Cap</caption><date>1999</date><file>old/a.jpg</file></picture>
+			TestUtil.WriteXml(gallery, "first.xml", @"<expose><picture><caption>Cap</caption><date>1999</date><file>old/a.jpg</file></picture>
 				<other/><picture><caption>Never read</caption></picture></expose>");
 			MainForm form = TestUtil.ShowMainForm();
 
@@ -106,18 +94,18 @@ namespace Album_Manager.Tests
 				new string[] { first.title, first.description, first.xmlfile, first.thumbfile });
 			Assert.Single(first.items);
 			Assert.Equal("old\\a.jpg", (first.items[0] as Photo).imagefile);
-			CloseWithoutSaving(form);
+			TestUtil.CloseWithoutSaving(form);
 
 			// 2.0 reads every item as a picture, videos too.
-			WriteXml(gallery, "albums.xml", @"<expose version=""2.0""><collection><album><title>Two</title><contentxmlurl>two.xml</contentxmlurl></album></collection></expose>");
-			WriteXml(gallery, "two.xml", @"<expose version=""2.0""><picture><title>P</title><image><url>x/p.jpg</url></image></picture><video><title>V</title></video></expose>");
+			TestUtil.WriteXml(gallery, "albums.xml", @"<expose version=""2.0""><collection><album><title>Two</title><contentxmlurl>two.xml</contentxmlurl></album></collection></expose>");
+			TestUtil.WriteXml(gallery, "two.xml", @"<expose version=""2.0""><picture><title>P</title><image><url>x/p.jpg</url></image></picture><video><title>V</title></video></expose>");
 			form = TestUtil.ShowMainForm();
 			Album two = form.tvAlbums.Nodes[0].Tag as Album;
 			Assert.Equal("Two", two.title);
 			Assert.Equal(2, two.items.Count);
 			Assert.True(two.items[1] is Photo);
 			Assert.Equal("x\\p.jpg", (two.items[0] as Photo).imagefile);
-			CloseWithoutSaving(form);
+			TestUtil.CloseWithoutSaving(form);
 		}
 	}
 }

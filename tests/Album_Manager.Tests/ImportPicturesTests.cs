@@ -14,7 +14,7 @@ namespace Album_Manager.Tests
 		public void DroppedPicturesAreImportedInThreeSizesAndShown()
 		{
 			string gallery = TestUtil.NewGallery();
-			GalleryTests.WriteXml(gallery, "albums.xml", @"<expose version=""2.1""><collection><collection><title>Trips</title>
+			TestUtil.WriteXml(gallery, "albums.xml", @"<expose version=""2.1""><collection><collection><title>Trips</title>
 				<album><title>Paris Nord</title><contentxmlurl>a.xml</contentxmlurl></album></collection></collection></expose>");
 			string source = Path.Combine(Path.GetTempPath(), "src-" + System.Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(source);
@@ -40,7 +40,7 @@ namespace Album_Manager.Tests
 			Assert.Equal("200 x 100", TestUtil.Get<Label>(form, "lblSmallPhotoSize").Text);
 			Assert.Equal("600 x 300", TestUtil.Get<Label>(form, "lblNormalPhotoSize").Text);
 			Assert.Equal("900 x 450", TestUtil.Get<Label>(form, "lblLargePhotoSize").Text);
-			GalleryTests.CloseWithoutSaving(form);
+			TestUtil.CloseWithoutSaving(form);
 		}
 
 		[Fact]

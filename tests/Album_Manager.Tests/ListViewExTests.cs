@@ -10,23 +10,10 @@ namespace Album_Manager.Tests
 {
 	public class ListViewExTests
 	{
-		// A gallery with one album of photos a, b and c, shown in MainForm with the album selected.
-		private static MainForm ShowAlbum(out string gallery)
-		{
-			gallery = TestUtil.NewGallery();
-			Directory.CreateDirectory(Path.Combine(gallery, "xml"));
-			File.WriteAllText(Path.Combine(gallery, "xml", "albums.xml"),
-				"<expose version=\"2.1\"><collection><album><title>Trip</title><contentxmlurl>trip.xml</contentxmlurl></album></collection></expose>");
-			string pictures = "";
-			foreach (string title in new string[] { "a", "b", "c" })
-			{
-				pictures += "<picture><title>" + title + "</title><image><url>" + title + ".jpg</url></image></picture>";
-			}
-			File.WriteAllText(Path.Combine(gallery, "xml", "trip.xml"), "<expose version=\"2.1\">" + pictures + "</expose>");
-			MainForm form = TestUtil.ShowMainForm();
-			TestUtil.Set(form, "askToSaveBeforeExit", false);
-			return form;
-		}
+		// Album "Trip"'s photos a, b and c.
+		const string Pictures = "<picture><title>a</title><image><url>a.jpg</url></image></picture>" +
+			"<picture><title>b</title><image><url>b.jpg</url></image></picture>" +
+			"<picture><title>c</title><image><url>c.jpg</url></image></picture>";
 
 		private static string Titles(IList items)
 		{
@@ -48,7 +35,7 @@ namespace Album_Manager.Tests
 		public void EditingADateCellSetsThePhotosDateAndEscapeCancels()
 		{
 			string gallery;
-			MainForm form = ShowAlbum(out gallery);
+			MainForm form = TestUtil.ShowAlbum("Trip", Pictures, out gallery);
 			ListViewEx lv = form.lvItems;
 			lv.Items[1].Selected = true;
 			Photo photo = (Photo)lv.Items[1].Tag;
@@ -95,8 +82,12 @@ namespace Album_Manager.Tests
 		[Fact]
 		public void DraggedRowsMoveInTheAlbumAndTheSave()
 		{
-			string gallery;
-			MainForm form = ShowAlbum(out gallery);
+			// The album's file is trip.xml, which the save is read back from.
+			string gallery = TestUtil.NewGallery();
+			TestUtil.WriteXml(gallery, "albums.xml",
+				"<expose version=\"2.1\"><collection><album><title>Trip</title><contentxmlurl>trip.xml</contentxmlurl></album></collection></expose>");
+			TestUtil.WriteXml(gallery, "trip.xml", "<expose version=\"2.1\">" + Pictures + "</expose>");
+			MainForm form = TestUtil.ShowMainForm();
 			ListViewEx lv = form.lvItems;
 			Album album = TestUtil.Get<Album>(form, "selectedAlbum");
 
@@ -121,7 +112,7 @@ namespace Album_Manager.Tests
 				saved += title.InnerText;
 			}
 			Assert.Equal("bac", saved);
-			form.Close();
+			TestUtil.CloseWithoutSaving(form);
 		}
 	}
 }

@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Text;
 using System.Windows.Forms;
 using Xunit;
 
@@ -8,32 +6,13 @@ namespace Album_Manager.Tests
 {
 	public class RegistrationTests
 	{
-		// An albums.xml (version 2.1) with one album holding count videos.
-		private static void WriteGallery(string gallery, int count)
-		{
-			Directory.CreateDirectory(Path.Combine(gallery, "xml"));
-			File.WriteAllText(Path.Combine(gallery, "xml", "albums.xml"),
-				"<expose version=\"2.1\"><collection><album><title>Trip</title><contentxmlurl>album_trip.xml</contentxmlurl></album></collection></expose>");
-			StringBuilder videos = new StringBuilder();
-			for (int i = 0; i < count; i++)
-			{
-				videos.Append("<video><video><stream bitrate=\"100\"><url>a.flv</url></stream></video></video>");
-			}
-			File.WriteAllText(Path.Combine(gallery, "xml", "album_trip.xml"), "<expose version=\"2.1\">" + videos + "</expose>");
-		}
-
-		private static void CloseForm(MainForm form)
-		{
-			TestUtil.Set(form, "askToSaveBeforeExit", false);
-			form.Close();
-		}
+		const string Video = "<video><video><stream bitrate=\"100\"><url>a.flv</url></stream></video></video>";
 
 		[Fact]
 		public void ImportVideoAtLimitShowsRegistrationMessage()
 		{
-			string gallery = TestUtil.NewGallery();
-			WriteGallery(gallery, 3);
-			MainForm form = TestUtil.ShowMainForm();
+			string gallery;
+			MainForm form = TestUtil.ShowAlbum("Trip", Video + Video + Video, out gallery);
 			Assert.False(Registration.registered);
 			Assert.True(Registration.CheckIfAtConditionLimit());
 
@@ -42,11 +21,11 @@ namespace Album_Manager.Tests
 			Assert.Contains("at most 3 videos", text[0]);
 			Assert.Contains("Help > Register", text[0]);
 
-			WriteGallery(gallery, 2);
+			TestUtil.WriteXml(gallery, "album.xml", "<expose version=\"2.1\">" + Video + Video + "</expose>");
 			form.LoadXMLData();
 			Assert.Equal(2, form.NumberOfVideos());
 			Assert.False(Registration.CheckIfAtConditionLimit());
-			CloseForm(form);
+			form.Close();
 		}
 
 		[Fact]
@@ -85,7 +64,7 @@ namespace Album_Manager.Tests
 			Assert.Contains("Enter both", messages[2]);
 			Assert.False(Registration.registered);
 			Assert.True(form.miHelp.MenuItems.Contains(form.miHelpRegister));
-			CloseForm(form);
+			TestUtil.CloseWithoutSaving(form);
 		}
 
 		[Fact]
@@ -101,7 +80,7 @@ namespace Album_Manager.Tests
 			});
 			TestUtil.Click(form, "miHelpAbout");
 			Assert.Equal("Version 2.1|Unregistered", shown);
-			CloseForm(form);
+			TestUtil.CloseWithoutSaving(form);
 		}
 	}
 }

@@ -37,6 +37,33 @@ namespace Album_Manager.Tests
 			return form;
 		}
 
+		public static void WriteXml(string gallery, string file, string xml)
+		{
+			Directory.CreateDirectory(gallery + "/xml");
+			File.WriteAllText(gallery + "/xml/" + file, xml);
+		}
+
+		/// <summary>
+		/// A new gallery with one album, title, whose content file album.xml holds items, shown
+		/// in the main window, which then closes without asking to save.
+		/// </summary>
+		public static MainForm ShowAlbum(string title, string items, out string gallery)
+		{
+			gallery = NewGallery();
+			WriteXml(gallery, "albums.xml", "<expose version=\"2.1\"><collection><album><title>" + title +
+				"</title><contentxmlurl>album.xml</contentxmlurl></album></collection></expose>");
+			WriteXml(gallery, "album.xml", "<expose version=\"2.1\">" + items + "</expose>");
+			MainForm form = ShowMainForm();
+			Set(form, "askToSaveBeforeExit", false);
+			return form;
+		}
+
+		public static void CloseWithoutSaving(MainForm form)
+		{
+			Set(form, "askToSaveBeforeExit", false);
+			form.Close();
+		}
+
 		public static T Get<T>(object obj, string name)
 		{
 			FieldInfo field = obj.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);

@@ -41,16 +41,6 @@ namespace Album_Manager.Tests
 			return path;
 		}
 
-		// A gallery with one album "Album"; items is the album's content XML.
-		static string NewGalleryWithAlbum(string items)
-		{
-			string gallery = TestUtil.NewGallery();
-			Directory.CreateDirectory(Path.Combine(gallery, "xml"));
-			File.WriteAllText(Path.Combine(gallery, "xml/albums.xml"), "<expose version=\"2.1\"><collection><album><title>Album</title><contentxmlurl>album.xml</contentxmlurl></album></collection></expose>");
-			File.WriteAllText(Path.Combine(gallery, "xml/album.xml"), "<expose version=\"2.1\">" + items + "</expose>");
-			return gallery;
-		}
-
 		// Picks fileName in Mono's file dialog (a CommonDialog.DialogForm) and presses its Open button.
 		static void OnFileDialog(string fileName)
 		{
@@ -79,18 +69,12 @@ namespace Album_Manager.Tests
 			});
 		}
 
-		static void Close(MainForm main)
-		{
-			TestUtil.Set(main, "askToSaveBeforeExit", false);
-			main.Close();
-		}
-
 		[Fact]
 		public void ImportVideoAddsVideoWithStreamToSelectedAlbum()
 		{
-			string gallery = NewGalleryWithAlbum("");
+			string gallery;
+			MainForm main = TestUtil.ShowAlbum("Album", "", out gallery);
 			string source = WriteFlv(gallery + "-src/clip.flv", 320, 240, 399.6);
-			MainForm main = TestUtil.ShowMainForm();
 			Exception[] error = new Exception[1];
 			string info = null;
 			OnFileDialog(source);
@@ -100,7 +84,7 @@ namespace Album_Manager.Tests
 				TestUtil.Click(form, "btnImport");
 			});
 			TestUtil.Click(main, "miFileImportVideo");
-			Close(main);
+			main.Close();
 			if (error[0] != null) throw error[0];
 
 			Assert.Equal("320 x 240  @ 400 kbps", info);
@@ -116,10 +100,10 @@ namespace Album_Manager.Tests
 		[Fact]
 		public void PreviewListsAddsRemovesStreamsAndCapturesThumb()
 		{
-			string gallery = NewGalleryWithAlbum("<video><title>clip</title><video><stream bitrate=\"400\"><url>album/clip.flv</url></stream></video></video>");
+			string gallery;
+			MainForm main = TestUtil.ShowAlbum("Album", "<video><title>clip</title><video><stream bitrate=\"400\"><url>album/clip.flv</url></stream></video></video>", out gallery);
 			WriteFlv(Path.Combine(gallery, "img/album/clip.flv"), 320, 240, 400);
 			string other = WriteFlv(gallery + "-src/hi.flv", 640, 480, 800);
-			MainForm main = TestUtil.ShowMainForm();
 			ListView items = TestUtil.Get<ListView>(main, "lvItems");
 			items.Items[0].Selected = true;
 			Application.DoEvents();
@@ -156,7 +140,7 @@ namespace Album_Manager.Tests
 				preview.Close();
 			});
 			TestUtil.Click(main, "btnPreviewVideo");
-			Close(main);
+			main.Close();
 			if (error[0] != null) throw error[0];
 
 			Assert.Equal(new string[] { "400 kbps", "320 x 240  @ 400 kbps" }, listed);
