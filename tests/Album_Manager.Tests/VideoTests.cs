@@ -44,6 +44,10 @@ namespace Album_Manager.Tests
 		// Picks fileName in Mono's file dialog (a CommonDialog.DialogForm) and presses its Open button.
 		static void OnFileDialog(string fileName)
 		{
+			// The dialog starts in the file's folder: Mono's default (Desktop) may not exist, and then
+			// it refuses to open anything.
+			typeof(Form).Assembly.GetType("System.Windows.Forms.MWFConfig").GetMethod("SetValue", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+				.Invoke(null, new object[] { "FileDialog", "LastFolder", Path.GetDirectoryName(fileName) });
 			TestUtil.OnDialog("DialogForm", form =>
 			{
 				FileDialog dialog = TestUtil.Get<FileDialog>(form, "owner");
