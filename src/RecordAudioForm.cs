@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Runtime.InteropServices;
-using System.Text;
 using System.Windows.Forms;
 
 namespace Album_Manager
@@ -13,9 +11,6 @@ namespace Album_Manager
 	/// </summary>
 	public class RecordAudioForm : System.Windows.Forms.Form
 	{
-		[DllImport("winmm.dll", EntryPoint = "mciSendStringA", CharSet = CharSet.Ansi)]
-		private static extern int mciSendString(string command, StringBuilder returnString, int returnLength, IntPtr hwndCallback);
-
 		private System.Windows.Forms.Button btnRecord;
 		private System.Windows.Forms.Button btnStop;
 		private System.Windows.Forms.Label lblTime;
@@ -109,8 +104,8 @@ namespace Album_Manager
 
 		private void btnRecord_Click(object sender, System.EventArgs e)
 		{
-			mciSendString("open new type waveaudio alias RecSound", null, 0, IntPtr.Zero);
-			mciSendString("record RecSound", null, 0, IntPtr.Zero);
+			Sound.mciSendString("open new type waveaudio alias RecSound", null, 0, IntPtr.Zero);
+			Sound.mciSendString("record RecSound", null, 0, IntPtr.Zero);
 			startTime = DateTime.Now;
 			tmrElapsed.Start();
 			btnRecord.Enabled = false;
@@ -127,9 +122,9 @@ namespace Album_Manager
 		{
 			tmrElapsed.Stop();
 			string wavFile = Path.GetTempFileName();
-			mciSendString("stop RecSound", null, 0, IntPtr.Zero);
-			mciSendString("save RecSound \"" + wavFile + "\"", null, 0, IntPtr.Zero);
-			mciSendString("close RecSound", null, 0, IntPtr.Zero);
+			Sound.mciSendString("stop RecSound", null, 0, IntPtr.Zero);
+			Sound.mciSendString("save RecSound \"" + wavFile + "\"", null, 0, IntPtr.Zero);
+			Sound.mciSendString("close RecSound", null, 0, IntPtr.Zero);
 
 			string audioFile;
 			if (item is Video)
@@ -165,7 +160,7 @@ namespace Album_Manager
 		/// </summary>
 		private void RecordAudioForm_Closed(object sender, System.EventArgs e)
 		{
-			mciSendString("close RecSound", null, 0, IntPtr.Zero);
+			Sound.mciSendString("close RecSound", null, 0, IntPtr.Zero);
 		}
 	}
 }

@@ -11,7 +11,7 @@ namespace Album_Manager
 	public class Sound
 	{
 		[DllImport("winmm.dll", EntryPoint = "mciSendStringA", CharSet = CharSet.Ansi)]
-		private static extern int mciSendString(string command, StringBuilder returnString, int returnLength, IntPtr hwndCallback);
+		internal static extern int mciSendString(string command, StringBuilder returnString, int returnLength, IntPtr hwndCallback);
 
 		private Thread thread = null;
 		private string mp3File;
