@@ -1731,6 +1731,7 @@ namespace Album_Manager {
 
 		private void miFileQuit_Click(object sender, System.EventArgs e) {
 			if (ExitApplication()) {
+				askToSaveBeforeExit = false;
 				Application.Exit();
 			}
 		}

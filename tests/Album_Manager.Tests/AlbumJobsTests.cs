@@ -162,12 +162,37 @@ namespace Album_Manager.Tests
 		{
 			string gallery;
 			MainForm form = ShowGallery(out gallery);
-			TestUtil.AnswerMessageBox(DialogResult.Cancel);
+			// Answers every message box, and counts them.
+			int asked = 0;
+			DialogResult answer = DialogResult.Cancel;
+			Timer answerer = new Timer();
+			answerer.Interval = 50;
+			answerer.Tick += delegate
+			{
+				foreach (Form box in Application.OpenForms)
+				{
+					if (box.GetType().Name == "MessageBoxForm" && box.Visible)
+					{
+						asked++;
+						box.DialogResult = answer;
+						return;
+					}
+				}
+			};
+			answerer.Start();
 			TestUtil.Click(form, "miFileQuit");
 			Assert.True(form.Visible);
 
-			TestUtil.AnswerMessageBox(DialogResult.Yes);
+			answer = DialogResult.No;
 			form.Close();
+			Assert.False(form.Visible);
+			Assert.Equal(Gallery, File.ReadAllText(gallery + "/xml/albums.xml"));
+
+			form = ShowGallery(out gallery);
+			answer = DialogResult.Yes;
+			TestUtil.Click(form, "miFileQuit");
+			answerer.Dispose();
+			Assert.Equal(3, asked);
 			Assert.False(form.Visible);
 			Assert.Contains("<contentnumber>3</contentnumber>", File.ReadAllText(gallery + "/xml/albums.xml"));
 			Assert.True(File.Exists(new DirectoryInfo(Application.UserAppDataPath).Parent.FullName + "/preferences.xml"));
