@@ -2887,14 +2887,14 @@ namespace Album_Manager {
 				selectedAlbum.thumbfile = "thumbs\\" + thumbFile;
 			}
 			if (selectedCollection != null) {
-				selectedCollection.thumbfile = thumbFile;
+				selectedCollection.thumbfile = "thumbs\\" + thumbFile;
 			}
 			if (pbAlbumThumb.Image != null) {
 				pbAlbumThumb.Image.Dispose();
 			}
 			pbAlbumThumb.Image = new Bitmap(new FileInfo(thumbFilePath).FullName);
-			// Setting this text fires tbThumbFile_TextChanged. That handler stores this same
-			// prefixed value on the selected album or collection.
+			// When this text changes, tbThumbFile_TextChanged stores this same prefixed value on
+			// the selected album or collection and shows the file.
 			tbThumbFile.Text = "thumbs\\" + thumbFile;
 		}
 

@@ -66,17 +66,8 @@ namespace Album_Manager.Tests
 			form.Close();
 		}
 
-		[Fact]
-		public void ThumbListChoiceIsAssigned()
+		private static int AssignFromThumbList(MainForm form, string file)
 		{
-			string gallery;
-			MainForm form = TestUtil.ShowAlbum("Trip", TripPhoto, out gallery);
-			SaveTripPhoto(gallery);
-			using (Bitmap image = new Bitmap(88, 56))
-			{
-				ImageProc.SaveImageAsJPEG(image, gallery + "/img/thumbs/b.jpg", 80);
-				ImageProc.SaveImageAsJPEG(image, gallery + "/img/thumbs/c.jpg", 80);
-			}
 			int count = 0;
 			TestUtil.OnDialog("ThumbListForm", delegate(Form dialog)
 			{
@@ -84,16 +75,37 @@ namespace Album_Manager.Tests
 				count = lvThumbs.Items.Count;
 				foreach (ListViewItem item in lvThumbs.Items)
 				{
-					item.Selected = item.Text == "c.jpg";
+					item.Selected = item.Text == file;
 				}
 				TestUtil.Click(dialog, "btnAssign");
 			});
 			TestUtil.Click(form, "btnAssignThumbnail");
+			return count;
+		}
 
-			Assert.Equal(2, count);
+		[Fact]
+		public void ThumbListChoiceIsAssigned()
+		{
+			string gallery = TestUtil.NewGallery();
+			TestUtil.WriteXml(gallery, "albums.xml", "<expose version=\"2.1\"><collection><collection><title>Trips</title><thumb><url>thumbs/c.jpg</url></thumb>" +
+				"<album><title>Trip</title><contentxmlurl>album.xml</contentxmlurl></album></collection></collection></expose>");
+			TestUtil.WriteXml(gallery, "album.xml", "<expose version=\"2.1\">" + TripPhoto + "</expose>");
+			MainForm form = TestUtil.ShowMainForm();
+			using (Bitmap image = new Bitmap(88, 56))
+			{
+				ImageProc.SaveImageAsJPEG(image, gallery + "/img/thumbs/b.jpg", 80);
+				ImageProc.SaveImageAsJPEG(image, gallery + "/img/thumbs/c.jpg", 80);
+			}
+			form.tvAlbums.SelectedNode = form.tvAlbums.Nodes[0].Nodes[0];
+			Assert.Equal(2, AssignFromThumbList(form, "c.jpg"));
 			Assert.Equal("thumbs\\c.jpg", TestUtil.Get<Album>(form, "selectedAlbum").thumbfile);
 			Assert.NotNull(TestUtil.Get<PictureBox>(form, "pbAlbumThumb").Image);
-			form.Close();
+
+			// The collection already shows thumbs\c.jpg, so the text box's handler does not run.
+			form.tvAlbums.SelectedNode = form.tvAlbums.Nodes[0];
+			AssignFromThumbList(form, "c.jpg");
+			Assert.Equal("thumbs\\c.jpg", TestUtil.Get<AlbumCollection>(form, "selectedCollection").thumbfile);
+			TestUtil.CloseWithoutSaving(form);
 		}
 	}
 }
