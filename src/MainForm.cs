@@ -2497,7 +2497,7 @@ namespace Album_Manager {
 						}
 						if (photo.description != "") {
 							xmlWriter.WriteStartElement("description");
-							xmlWriter.WriteString(photo.description.Replace("\r\n", " \\n "));
+							xmlWriter.WriteString(photo.description.Replace("\r\n", "\n").Replace("\n", " \\n "));
 							xmlWriter.WriteEndElement();
 						}
 						if (photo.copyright != "") {
@@ -2565,7 +2565,7 @@ namespace Album_Manager {
 						}
 						if (video.description != "") {
 							xmlWriter.WriteStartElement("description");
-							xmlWriter.WriteString(video.description.Replace("\r\n", " \\n "));
+							xmlWriter.WriteString(video.description.Replace("\r\n", "\n").Replace("\n", " \\n "));
 							xmlWriter.WriteEndElement();
 						}
 						if (video.copyright != "") {
@@ -2659,7 +2659,7 @@ namespace Album_Manager {
 				xmlWriter.WriteEndElement();
 				if (album.description != "") {
 					xmlWriter.WriteStartElement("description");
-					xmlWriter.WriteString(album.description.Replace("\r\n", " \\n "));
+					xmlWriter.WriteString(album.description.Replace("\r\n", "\n").Replace("\n", " \\n "));
 					xmlWriter.WriteEndElement();
 				}
 				if (album.thumbfile != "") {

@@ -69,7 +69,7 @@ namespace Album_Manager.Tests
 			Assert.Equal("Bee", (b.Tag as Album).title);
 
 			TestUtil.Get<TextBox>(form, "tbAlbumXMLFile").Text = "bee.xml";
-			TestUtil.Get<TextBox>(form, "tbAlbumDescription").Text = "About bee";
+			TestUtil.Get<TextBox>(form, "tbAlbumDescription").Text = "About\nbee";
 			TextBox thumb = TestUtil.Get<TextBox>(form, "tbThumbFile");
 			PictureBox pbThumb = TestUtil.Get<PictureBox>(form, "pbAlbumThumb");
 			thumb.Text = "thumbs\\bee.jpg";
@@ -84,7 +84,7 @@ namespace Album_Manager.Tests
 			TestUtil.Click(form, "miFileSave");
 			string albums = File.ReadAllText(gallery + "/xml/albums.xml");
 			Assert.DoesNotContain("<title>A</title>", albums);
-			Assert.Contains("<title>Bee</title><description>About bee</description><thumb><url>thumbs/bee.jpg</url></thumb><contentxmlurl>bee.xml</contentxmlurl>",
+			Assert.Contains("<title>Bee</title><description>About \\n bee</description><thumb><url>thumbs/bee.jpg</url></thumb><contentxmlurl>bee.xml</contentxmlurl>",
 				albums.Replace("\t", "").Replace("\r", "").Replace("\n", ""));
 			Assert.True(File.Exists(gallery + "/xml/bee.xml"));
 			TestUtil.CloseWithoutSaving(form);
