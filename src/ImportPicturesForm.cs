@@ -590,6 +590,7 @@ namespace Album_Manager
 			this.Name = "ImportPicturesForm";
 			this.ShowInTaskbar = false;
 			this.Text = "   Import pictures";
+			this.Closing += new System.ComponentModel.CancelEventHandler(this.ImportPicturesForm_Closing);
 			((System.ComponentModel.ISupportInitialize)(this.nudSmallWidth)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.nudSmallHeight)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.nudNormalHeight)).EndInit();
@@ -621,6 +622,19 @@ namespace Album_Manager
 				this.Close();
 			else
 				importingCancelled = true;
+		}
+
+		/// <summary>
+		/// During the import the window's X cancels as the Cancel button does, so the form stays
+		/// until the worker loop closes it.
+		/// </summary>
+		private void ImportPicturesForm_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+		{
+			if (importing)
+			{
+				importingCancelled = true;
+				e.Cancel = true;
+			}
 		}
 
 		// the main work function for the importing (in a separated thread)
@@ -703,15 +717,15 @@ namespace Album_Manager
 					// The album entry names the medium copy (no prefix), relative to the img
 					// folder, so it matches the path built for the medium file.
 					newPhoto.imagefile = imgURLPath + fileName + ".jpg";
-					// now really add it to the album
-					MainForm.mainForm.AddPhotoToSelectedAlbum(newPhoto);
+					// now really add it to the album, on the main window's thread
+					this.Invoke((MethodInvoker)delegate { MainForm.mainForm.AddPhotoToSelectedAlbum(newPhoto); });
 				}
 
 				// update progress
 				progress++;
 				// Percentage of files done, truncated: after 3 of 8 files, 3 * 100 / 8 = 37.5
 				// shows as 37; the last file always gives 100.
-				progressImporting.Value = (int)((float)progress * 100 / (float)files.Length);
+				this.Invoke((MethodInvoker)delegate { progressImporting.Value = (int)((float)progress * 100 / (float)files.Length); });
 
 				// Cancelling is checked only after a file is fully saved and added, so the file in
 				// progress is always finished before the loop stops.
@@ -719,8 +733,8 @@ namespace Album_Manager
 					break;
 			}
 			
-			// done, close the form
-			this.Close();
+			// done, close the form on its own thread
+			this.Invoke((MethodInvoker)delegate { importing = false; this.Close(); });
 		}
 			
 		/// <summary>

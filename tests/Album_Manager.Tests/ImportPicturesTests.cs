@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -22,11 +23,23 @@ namespace Album_Manager.Tests
 			MainForm form = TestUtil.ShowMainForm();
 			form.tvAlbums.SelectedNode = form.tvAlbums.Nodes[0].Nodes[0];
 
+			// The import's thread adds the photos through the main window's thread.
+			Thread ui = Thread.CurrentThread;
+			int elsewhere = 0;
+			TestUtil.Get<Label>(form, "lblNumberOfPhotos").TextChanged += delegate { if (Thread.CurrentThread != ui) elsewhere++; };
 			TestUtil.OnDialog("ImportPicturesForm", delegate(Form dialog) { TestUtil.Click(dialog, "btnImport"); });
 			DataObject data = new DataObject(DataFormats.FileDrop, new string[] { source + "/My Photo.JPG" });
 			TestUtil.Call(form, "lvItems_DragDrop", form.lvItems, new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
-
 			Assert.True(TestUtil.WaitFor(delegate { return form.selectedAlbum.items.Count == 1; }, 10000));
+			Assert.Equal(0, elsewhere);
+
+			// The window's X during the import cancels it as Cancel does: the file in progress is finished.
+			TestUtil.OnDialog("ImportPicturesForm", delegate(Form dialog) { TestUtil.Click(dialog, "btnImport"); dialog.Close(); });
+			data = new DataObject(DataFormats.FileDrop, new string[] { source + "/My Photo.JPG", source + "/My Photo.JPG" });
+			TestUtil.Call(form, "lvItems_DragDrop", form.lvItems, new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
+			Assert.Equal(2, form.selectedAlbum.items.Count);
+			Assert.Equal(2, form.lvItems.Items.Count);
+
 			Photo photo = form.selectedAlbum.items[0] as Photo;
 			Assert.Equal("My Photo", photo.title);
 			Assert.Equal("trips\\paris_nord\\my_photo.jpg", photo.imagefile);
