@@ -61,10 +61,10 @@ namespace Album_Manager
 			previewing.Start();
 			origCopy = new Bitmap(origImage);
 			VideoStream stream = video.streams[0] as VideoStream;
-			// Thumb name is "_th_" plus the video file name with ".jpg", in the video's folder,
-			// e.g. C:\v\clip.avi gives C:\v\_th_clip.jpg.
-			txtThumbFile.Text = (Path.GetDirectoryName(stream.file)=="" ? stream.file : Path.GetDirectoryName(stream.file)) +
-				"\\_th_" + Path.GetFileNameWithoutExtension(stream.file) + ".jpg";
+			// Thumb name is "_th_" plus the video file name with ".jpg", in the video's folder under
+			// img, e.g. trips\clip.flv gives trips\_th_clip.jpg and clip.flv gives _th_clip.jpg.
+			txtThumbFile.Text = (Path.GetDirectoryName(stream.file)=="" ? "" : Path.GetDirectoryName(stream.file) + "\\") +
+				"_th_" + Path.GetFileNameWithoutExtension(stream.file) + ".jpg";
 			string sWidth = Preferences.Preference("CreateVideoThumbWidth");
 			if(sWidth != null)
 			{
@@ -147,8 +147,12 @@ namespace Album_Manager
 				};
 			graphics.FillPolygon(Brushes.Red,anchor);
 			// draw width / height
-			graphics.DrawString(this.width.ToString(),new Font("Arial",8.0F),Brushes.Red,new Point(x+this.width/2,y+height-15),StringFormat.GenericDefault);
-			graphics.DrawString(this.height.ToString(),new Font("Arial",8.0F),Brushes.Red,new Point(x+width-30,y+this.height/2),StringFormat.GenericDefault);
+			Font font = new Font("Arial",8.0F);
+			graphics.DrawString(this.width.ToString(),font,Brushes.Red,new Point(x+this.width/2,y+height-15),StringFormat.GenericDefault);
+			graphics.DrawString(this.height.ToString(),font,Brushes.Red,new Point(x+width-30,y+this.height/2),StringFormat.GenericDefault);
+			font.Dispose();
+			penRect.Dispose();
+			graphics.Dispose();
 			previewNeedsUpdating = true;
 		}
 
@@ -160,7 +164,8 @@ namespace Album_Manager
 				// Polling every 200 ms means many drag or spinner events within one interval
 				// produce a single render.
 				Thread.Sleep(200);
-				if(previewNeedsUpdating)
+				// Waits for the window, and stops rendering once it closes.
+				if(previewNeedsUpdating && !done && IsHandleCreated)
 				{
 					// Cleared before rendering, so an edit made during a render sets it again and
 					// gets another pass.
@@ -168,26 +173,31 @@ namespace Album_Manager
 					// generate image
 					try
 					{
-						Bitmap newImage = new Bitmap(Decimal.ToInt32(numWidth.Value),Decimal.ToInt32(numHeight.Value));
-						Rectangle cropRect = new Rectangle(x,y,width,height);  
-						Rectangle newRect = new Rectangle(0,0,Decimal.ToInt32(numWidth.Value),Decimal.ToInt32(numHeight.Value));
-						Graphics newGraphics = null;
-						newGraphics = Graphics.FromImage(newImage);
-						newGraphics.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
-						newGraphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
-						newGraphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
-						newGraphics.DrawImage(origCopy,newRect,cropRect,GraphicsUnit.Pixel);
-						newGraphics.Flush();
-						MemoryStream stream = new MemoryStream(64000);
-						ImageProc.SaveImageAsJPEGToStream(newImage,stream,Decimal.ToInt32(trackQuality.Value));
-						stream.Flush();
-						// Integer division, so 1500 bytes shows as 1 KB.
-						lblThumbPreview.Text = "Thumbnail preview - "+stream.Length/1024+" KB";
-						Image oldImage = pbPreview.Image;
-						pbPreview.Image = new Bitmap(stream);
-						if((object)oldImage!=null)
-							oldImage.Dispose();
-						newImage.Dispose();
+						// Rendered on the form's thread, which owns the controls and the crop box.
+						this.Invoke((MethodInvoker)delegate
+						{
+							Bitmap newImage = new Bitmap(Decimal.ToInt32(numWidth.Value),Decimal.ToInt32(numHeight.Value));
+							Rectangle cropRect = new Rectangle(x,y,width,height);  
+							Rectangle newRect = new Rectangle(0,0,Decimal.ToInt32(numWidth.Value),Decimal.ToInt32(numHeight.Value));
+							Graphics newGraphics = null;
+							newGraphics = Graphics.FromImage(newImage);
+							newGraphics.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
+							newGraphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
+							newGraphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+							newGraphics.DrawImage(origCopy,newRect,cropRect,GraphicsUnit.Pixel);
+							newGraphics.Flush();
+							newGraphics.Dispose();
+							MemoryStream stream = new MemoryStream(64000);
+							ImageProc.SaveImageAsJPEGToStream(newImage,stream,Decimal.ToInt32(trackQuality.Value));
+							stream.Flush();
+							// Integer division, so 1500 bytes shows as 1 KB.
+							lblThumbPreview.Text = "Thumbnail preview - "+stream.Length/1024+" KB";
+							Image oldImage = pbPreview.Image;
+							pbPreview.Image = new Bitmap(stream);
+							if((object)oldImage!=null)
+								oldImage.Dispose();
+							newImage.Dispose();
+						});
 					}
 					catch(Exception e)
 					{
@@ -530,6 +540,7 @@ namespace Album_Manager
 			newGraphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
 			newGraphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
 			newGraphics.DrawImage(origImage,newRect,cropRect,GraphicsUnit.Pixel);
+			newGraphics.Dispose();
 			string exposeFolder = Preferences.Preference("ExposeFolder");
 			video.thumbfile = txtThumbFile.Text;
 			// The file is written under ExposeFolder\img, but the video keeps only the text as

@@ -153,6 +153,11 @@ namespace Album_Manager
 
 		private void btnCapture_Click(object sender, System.EventArgs e)
 		{
+			// There is nothing to capture until the moviesize FSCommand has given the movie's size.
+			if (movieWidth == 0 || movieHeight == 0)
+			{
+				return;
+			}
 			Graphics gSystem = flashMovie.CreateGraphics();
 			Bitmap bmpSystemScreen = new Bitmap(flashMovie.Size.Width, flashMovie.Size.Height, gSystem);
 
@@ -164,6 +169,8 @@ namespace Album_Manager
 			// The HDCs must be released before either Graphics object is used again.
 			gSystem.ReleaseHdc(hdcSystem);
 			gMem.ReleaseHdc(hdcMem);
+			gSystem.Dispose();
+			gMem.Dispose();
 
 			// movieWidth and movieHeight are set only by the moviesize FSCommand and stay 0 until
 			// it arrives.
@@ -176,6 +183,7 @@ namespace Album_Manager
 			Rectangle rectDest = new Rectangle(0, 0, movieWidth, movieHeight);
 			Graphics gTrueVideo = Graphics.FromImage(bmpTrueVideo);
 			gTrueVideo.DrawImage(bmpSystemScreen, rectDest, rectSrc, GraphicsUnit.Pixel);
+			gTrueVideo.Dispose();
 
 			// Bitmap処理完了ら後始末.
 			bmpSystemScreen.Dispose();

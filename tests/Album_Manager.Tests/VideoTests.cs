@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -105,7 +106,8 @@ namespace Album_Manager.Tests
 		public void PreviewListsAddsRemovesStreamsAndCapturesThumb()
 		{
 			string gallery;
-			MainForm main = TestUtil.ShowAlbum("Album", "<video><title>clip</title><video><stream bitrate=\"400\"><url>album/clip.flv</url></stream></video></video>", out gallery);
+			MainForm main = TestUtil.ShowAlbum("Album", "<video><title>clip</title><video><stream bitrate=\"400\"><url>album/clip.flv</url></stream></video></video>" +
+				"<video><title>gone</title><video><stream bitrate=\"300\"><url>album/gone.flv</url></stream></video></video>", out gallery);
 			WriteFlv(Path.Combine(gallery, "img/album/clip.flv"), 320, 240, 400);
 			string other = WriteFlv(gallery + "-src/hi.flv", 640, 480, 800);
 			ListView items = TestUtil.Get<ListView>(main, "lvItems");
@@ -115,7 +117,7 @@ namespace Album_Manager.Tests
 
 			Exception[] error = new Exception[1];
 			string[] listed = null, refused = null, afterAdd = null;
-			string defaultDest = null;
+			string defaultDest = null, thumbPreview = null;
 			int streamsAfterAdd = 0;
 			OnDialogSafe("VideoPreviewForm", error, preview =>
 			{
@@ -139,7 +141,26 @@ namespace Album_Manager.Tests
 				streams.SelectedIndex = 1;
 				TestUtil.Click(preview, "btnRemoveStream");
 
-				OnDialogSafe("CreateVideoThumbForm", error, form => TestUtil.Click(form, "btnCreateThumb"));
+				OnDialogSafe("CreateVideoThumbForm", error, form =>
+				{
+					// The preview is rendered on the form's own thread, which owns its controls.
+					Label label = TestUtil.Get<Label>(form, "lblThumbPreview");
+					Thread ui = Thread.CurrentThread;
+					label.TextChanged += delegate { thumbPreview = Thread.CurrentThread == ui ? label.Text : "another thread"; };
+					TestUtil.WaitFor(() => thumbPreview != null, 5000);
+					TestUtil.Click(form, "btnCreateThumb");
+				});
+				TestUtil.Click(preview, "btnCapture");
+				preview.Close();
+			});
+			TestUtil.Click(main, "btnPreviewVideo");
+
+			// Capture before the player has sent the movie's size does nothing.
+			items.Items[0].Selected = false;
+			items.Items[1].Selected = true;
+			Application.DoEvents();
+			OnDialogSafe("VideoPreviewForm", error, preview =>
+			{
 				TestUtil.Click(preview, "btnCapture");
 				preview.Close();
 			});
@@ -155,6 +176,7 @@ namespace Album_Manager.Tests
 			Assert.True(File.Exists(Path.Combine(gallery, "img/album/hi.flv")));
 			Assert.Equal("album/clip.flv", Assert.IsType<VideoStream>(Assert.Single(video.streams)).file);
 
+			Assert.StartsWith("Thumbnail preview - ", thumbPreview);
 			Assert.Equal("album\\_th_clip.jpg", video.thumbfile);
 			System.Drawing.Image.FromFile(Path.Combine(gallery, "img/album/_th_clip.jpg")).Dispose();
 		}
