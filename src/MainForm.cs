@@ -103,6 +103,9 @@ namespace Album_Manager {
 
 		private string NodeMap = null;
 
+		// Set by File > Save when a file couldn't be written.
+		private bool saveFailed = false;
+
         public MainForm() {
             // Get the registration info
             Registration.ReadRegistration();
@@ -1737,8 +1740,9 @@ namespace Album_Manager {
 		}
 
 		/// <summary>
-		/// Returns false only on Cancel. Yes saves through the Save menu handler, and No quits
-		/// without saving. Preferences are written and playback is stopped on both Yes and No.
+		/// Returns false on Cancel, and on Yes when the save fails. Yes saves through the Save menu
+		/// handler, and No quits without saving. Preferences are written and playback is stopped
+		/// whenever it returns true.
 		/// </summary>
 		bool ExitApplication() {
 			DialogResult result = MessageBox.Show("Would you like to save the changes you've made before quitting? You can also cancel quitting Album Manager.", "Save data", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
@@ -1749,6 +1753,9 @@ namespace Album_Manager {
 
 			if (result == DialogResult.Yes) {
 				miFileSave.PerformClick();
+				if (saveFailed) {
+					return false;
+				}
 			}
 
 			Preferences.WritePreferences();
@@ -1960,6 +1967,8 @@ namespace Album_Manager {
 		private void tvAlbums_DragEnter(object sender, System.Windows.Forms.DragEventArgs e) {
 			if (e.Data.GetDataPresent("System.Windows.Forms.TreeNode", true)) {
 				e.Effect = DragDropEffects.Move;
+				// No insertion point yet; DragOver sets one.
+				NodeMap = "";
 			} else if (e.Data.GetDataPresent("System.Windows.Forms.ListViewItem", true)) {
 				if ((ModifierKeys & Keys.Control) == Keys.Control) {
 					e.Effect = DragDropEffects.Copy;
@@ -2350,9 +2359,12 @@ namespace Album_Manager {
 						}
 					}
 				}
-				// Once the pointer is off every node, the last marker is erased.
-				if (tn == null)
+				// Once the pointer is off every node, the last marker and its insertion point are
+				// cleared.
+				if (tn == null) {
+					NodeMap = "";
 					tvAlbums.Refresh();
+				}
 			}
 		}
 
@@ -2608,7 +2620,8 @@ namespace Album_Manager {
 				xmlWriter.Flush();
 				xmlWriter.Close();
 			} catch (Exception e) {
-				e.ToString();
+				saveFailed = true;
+				MessageBox.Show("Couldn't write " + album.xmlfile + " - " + e.Message);
 			}
 		}
 
@@ -2691,6 +2704,7 @@ namespace Album_Manager {
 		/// now stands.
 		/// </summary>
 		private void miFileSave_Click(object sender, System.EventArgs e) {
+			saveFailed = false;
 			string exposeFolder = Preferences.Preference("ExposeFolder");
 			string xmlFolderPath = exposeFolder + "\\xml";
 
@@ -2716,7 +2730,8 @@ namespace Album_Manager {
 				xmlWriter.Flush();
 				xmlWriter.Close();
 			} catch (Exception e2) {
-				e2.ToString();
+				saveFailed = true;
+				MessageBox.Show("Couldn't write albums.xml - " + e2.Message);
 			}
 		}
 

@@ -125,13 +125,20 @@ namespace Album_Manager.Tests
 			TestUtil.CloseWithoutSaving(form);
 		}
 
-		static void DragNode(MainForm form, TreeNode moved, TreeNode target, int yInRow)
+		// Enters the tree, passes over each offset from the target row's top, then drops.
+		static void DragNode(MainForm form, TreeNode moved, TreeNode target, params int[] yInRow)
 		{
-			Point screen = form.tvAlbums.PointToScreen(new Point(target.Bounds.Left + 4, target.Bounds.Top + yInRow));
-			Cursor.Position = screen;
-			TestUtil.WaitFor(delegate { return Cursor.Position == screen; }, 1000);
-			DragEventArgs e = new DragEventArgs(new DataObject(moved), 0, screen.X, screen.Y, DragDropEffects.Move, DragDropEffects.Move);
-			TestUtil.Call(form, "tvAlbums_DragOver", form.tvAlbums, e);
+			DataObject data = new DataObject(moved);
+			DragEventArgs e = new DragEventArgs(data, 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move);
+			TestUtil.Call(form, "tvAlbums_DragEnter", form.tvAlbums, e);
+			foreach (int y in yInRow)
+			{
+				Point screen = form.tvAlbums.PointToScreen(new Point(target.Bounds.Left + 4, target.Bounds.Top + y));
+				Cursor.Position = screen;
+				TestUtil.WaitFor(delegate { return Cursor.Position == screen; }, 1000);
+				e = new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.Move, DragDropEffects.Move);
+				TestUtil.Call(form, "tvAlbums_DragOver", form.tvAlbums, e);
+			}
 			TestUtil.Call(form, "tvAlbums_DragDrop", form.tvAlbums, e);
 		}
 
@@ -141,8 +148,13 @@ namespace Album_Manager.Tests
 			string gallery;
 			MainForm form = ShowGallery(out gallery);
 			TreeNode trips = form.tvAlbums.Nodes[0];
+			// The first drag, of A onto itself: nothing moves.
+			DragNode(form, form.tvAlbums.Nodes[1], form.tvAlbums.Nodes[1], 1);
 			// B onto the upper half of A: before A.
 			DragNode(form, form.tvAlbums.Nodes[2], form.tvAlbums.Nodes[1], 1);
+			Assert.Equal(new string[] { "Trips", "B", "A" }, new string[] { form.tvAlbums.Nodes[0].Text, form.tvAlbums.Nodes[1].Text, form.tvAlbums.Nodes[2].Text });
+			// A over the upper half of B, then dropped below every node: nothing moves.
+			DragNode(form, form.tvAlbums.Nodes[2], form.tvAlbums.Nodes[1], 1, form.tvAlbums.ClientSize.Height - 4 - form.tvAlbums.Nodes[1].Bounds.Top);
 			Assert.Equal(new string[] { "Trips", "B", "A" }, new string[] { form.tvAlbums.Nodes[0].Text, form.tvAlbums.Nodes[1].Text, form.tvAlbums.Nodes[2].Text });
 
 			// A onto the middle of the empty collection: into it.
@@ -164,6 +176,7 @@ namespace Album_Manager.Tests
 			MainForm form = ShowGallery(out gallery);
 			// Answers every message box, and counts them.
 			int asked = 0;
+			string said = null;
 			DialogResult answer = DialogResult.Cancel;
 			Timer answerer = new Timer();
 			answerer.Interval = 50;
@@ -174,6 +187,7 @@ namespace Album_Manager.Tests
 					if (box.GetType().Name == "MessageBoxForm" && box.Visible)
 					{
 						asked++;
+						said = TestUtil.Get<string>(box, "msgbox_text");
 						box.DialogResult = answer;
 						return;
 					}
@@ -191,11 +205,25 @@ namespace Album_Manager.Tests
 			form = ShowGallery(out gallery);
 			answer = DialogResult.Yes;
 			TestUtil.Click(form, "miFileQuit");
-			answerer.Dispose();
 			Assert.Equal(3, asked);
 			Assert.False(form.Visible);
 			Assert.Contains("<contentnumber>3</contentnumber>", File.ReadAllText(gallery + "/xml/albums.xml"));
 			Assert.True(File.Exists(new DirectoryInfo(Application.UserAppDataPath).Parent.FullName + "/preferences.xml"));
+
+			// A file that can't be written is reported, and Yes then doesn't quit.
+			form = ShowGallery(out gallery);
+			Directory.CreateDirectory(gallery + "/xml/b.xml");
+			TestUtil.Click(form, "miFileQuit");
+			Assert.Equal(5, asked);
+			Assert.StartsWith("Couldn't write b.xml", said);
+			Assert.True(form.Visible);
+			File.Delete(gallery + "/xml/albums.xml");
+			Directory.CreateDirectory(gallery + "/xml/albums.xml");
+			TestUtil.Click(form, "miFileSave");
+			answerer.Dispose();
+			Assert.Equal(6, asked);
+			Assert.StartsWith("Couldn't write albums.xml", said);
+			TestUtil.CloseWithoutSaving(form);
 		}
 	}
 }
