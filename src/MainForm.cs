@@ -940,8 +940,8 @@ namespace Album_Manager {
 		}
 
 		/// <summary>
-		/// Only sub-items 0, 1 and 2 are copied to the selected item. A cancelled edit changes
-		/// nothing.
+		/// Sub-items 0, 1 and 2 are copied to the selected item, and a photo's File and Folder
+		/// (5 and 6) to its image file. A cancelled edit changes nothing.
 		/// </summary>
 		private void lvItems_SubItemEndEditing(object sender, MyControls.SubItemEndEditingEventArgs e) {
 			if (! e.Cancel) {
@@ -955,6 +955,12 @@ namespace Album_Manager {
 					}
 					if (e.SubItem == 2) {
 						photo.location = e.DisplayText;
+					}
+					if (e.SubItem == 5) {
+						photo.imagefile = PathString.folderFromPath(photo.imagefile) + e.DisplayText;
+					}
+					if (e.SubItem == 6) {
+						photo.imagefile = (e.DisplayText == "" ? "" : e.DisplayText + "\\") + photo.File();
 					}
 				}
 				if (selectedItem is Video) {
@@ -1514,7 +1520,10 @@ namespace Album_Manager {
 					// never holds an image that is already disposed.
 					Image oldSmallThumb = pbSmallPhoto.Image;
 					FileStream fs = fileInfo.OpenRead();
-					pbSmallPhoto.Image = new Bitmap(fs);
+					// GDI+ reads the stream for as long as a bitmap lives, so the box gets a copy.
+					Bitmap loaded = new Bitmap(fs);
+					pbSmallPhoto.Image = new Bitmap(loaded);
+					loaded.Dispose();
 					fs.Close();
 					lblSmallPhotoSize.Text = "" + pbSmallPhoto.Image.Width + " x " + pbSmallPhoto.Image.Height;
 					if (oldSmallThumb != null) {
@@ -1568,7 +1577,9 @@ namespace Album_Manager {
 					Image oldSmallThumb = pbSmallPhoto.Image;
 
 					FileStream fs = imgFileInfo.OpenRead();
-					pbSmallPhoto.Image = new Bitmap(fs);
+					Bitmap loaded = new Bitmap(fs);
+					pbSmallPhoto.Image = new Bitmap(loaded);
+					loaded.Dispose();
 					fs.Close();
 					lblSmallPhotoSize.Text = "" + pbSmallPhoto.Image.Width + " x " + pbSmallPhoto.Image.Height;
 
@@ -1592,7 +1603,7 @@ namespace Album_Manager {
 		/// </summary>
 		private void lvItems_SelectedIndexChanged(object sender, System.EventArgs e) {
 			if (lvItems.SelectedItems.Count == 0) {
-				Point mousePosition = this.PointToClient(Cursor.Position);
+				Point mousePosition = lvItems.PointToClient(Cursor.Position);
 
 				ListViewItem itemAtMouse = lvItems.GetItemAt(mousePosition.X, mousePosition.Y);
 				if (itemAtMouse == null && Control.MouseButtons == MouseButtons.None) {
@@ -1638,7 +1649,9 @@ namespace Album_Manager {
 					pbSmallPhoto.Enabled = true;
 					Image oldSmallThumb = pbSmallPhoto.Image;
 					FileStream fs = fileInfo.OpenRead();
-					pbSmallPhoto.Image = new Bitmap(fs);
+					Bitmap loaded = new Bitmap(fs);
+					pbSmallPhoto.Image = new Bitmap(loaded);
+					loaded.Dispose();
 					fs.Close();
 					lblSmallPhotoSize.Text = "" + pbSmallPhoto.Image.Width + " x " + pbSmallPhoto.Image.Height;
 					if (oldSmallThumb != null) {
@@ -1661,7 +1674,9 @@ namespace Album_Manager {
 					Image oldSmallThumb = pbSmallPhoto.Image;
 
 					FileStream fs = imgFileInfo.OpenRead();
-					pbSmallPhoto.Image = new Bitmap(fs);
+					Bitmap loaded = new Bitmap(fs);
+					pbSmallPhoto.Image = new Bitmap(loaded);
+					loaded.Dispose();
 					fs.Close();
 					lblSmallPhotoSize.Text = "" + pbSmallPhoto.Image.Width + " x " + pbSmallPhoto.Image.Height;
 
@@ -3068,6 +3083,7 @@ namespace Album_Manager {
 				imageViewForm.FormBorderStyle = FormBorderStyle.FixedSingle;
 
 				imageViewForm.ShowDialog();
+				imageViewForm.pbImage.Image.Dispose();
 			}
 		}
 
