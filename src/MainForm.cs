@@ -2855,7 +2855,8 @@ namespace Album_Manager {
 				}
 
 				sound.StopMp3Thread();
-				sound.PlayMp3InThread(mp3File, new StoppedPlayingMP3(StoppedPlayingAudio));
+				// The sound thread calls back; the button is reset on the window's thread.
+				sound.PlayMp3InThread(mp3File, delegate { BeginInvoke(new StoppedPlayingMP3(StoppedPlayingAudio)); });
 				playingAudio = true;
 				btnPlayAudio.SetImage(new Bitmap(Assembly.GetExecutingAssembly().GetManifestResourceStream("Album_Manager.img.stopaudio.png")));
 			} else {

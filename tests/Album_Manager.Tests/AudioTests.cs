@@ -74,9 +74,14 @@ namespace Album_Manager.Tests
 			Assert.True(data[0] == 0xFF || data[0] == 'I', "not an MP3 from lame");
 			Assert.Equal("•", form.lvItems.Items[0].SubItems[4].Text);
 
+			// The end of playback resets the button on the window's thread.
+			System.Threading.Thread ui = System.Threading.Thread.CurrentThread;
+			int elsewhere = 0;
+			TestUtil.Get<Control>(form, "btnPlayAudio").Invalidated += delegate { if (System.Threading.Thread.CurrentThread != ui) elsewhere++; };
 			TestUtil.Click(form, "btnPlayAudio");
 			Assert.True(form.playingAudio);
 			Assert.True(TestUtil.WaitFor(() => !form.playingAudio, 5000), "playback did not end");
+			Assert.Equal(0, elsewhere);
 
 			TestUtil.Click(form, "btnRemoveAudio");
 			Assert.False(File.Exists(mp3));
