@@ -1620,7 +1620,6 @@ namespace Album_Manager {
 					lvItems.ContextMenu = menuPhotosList;
 
 					selectedItem = lvItems.SelectedItems[0].Tag;
-					int index = lvItems.SelectedIndices[0];
 
 					UpdateItemInfoViews();
 				}
@@ -1807,15 +1806,6 @@ namespace Album_Manager {
 			if (tn == null) {
 				return;
 			}
-
-			TreeNode ptn = tn.Parent;
-
-			object  ptnObj = null;
-			if (ptn != null) {
-				ptnObj = ptn.Tag;
-			}
-
-			object  tnObj = tn.Tag;
 
 			// Only the tree node is removed. Saving walks the tree, so the album drops out of
 			// albums.xml on the next save. Its content XML file on disk is left in place.
@@ -2165,7 +2155,7 @@ namespace Album_Manager {
 
 								tvAlbums.Refresh();
 
-								int left = (tnIns != null) ? tnIns.Bounds.Left - 8 : tn.Bounds.Left - lineOffsetX;
+								int left = (tnIns != null) ? tnIns.Bounds.Left - lineOffsetX : tn.Bounds.Left - lineOffsetX;
 								int right = tvAlbums.Width - 4;
 
 								Point[] folderPoints1 = {
