@@ -85,8 +85,8 @@ namespace Album_Manager
 		/// </summary>
 		private void CalculateInitDimensions()
 		{
-			double w = (double)pbImage.Image.Width;
-			double h = (double)pbImage.Image.Height;
+			double w = pbImage.Image.Width;
+			double h = pbImage.Image.Height;
 			double ratio = Decimal.ToDouble(numWidth.Value)/Decimal.ToDouble(numHeight.Value);
 			if(w/h>ratio)
 			{
@@ -108,8 +108,8 @@ namespace Album_Manager
 		/// </summary>
 		private void CalculateDimensions()
 		{
-			double w = (double)this.width;
-			double h = (double)this.height;
+			double w = this.width;
+			double h = this.height;
 			double ratio = Decimal.ToDouble(numWidth.Value)/Decimal.ToDouble(numHeight.Value);
 			if(w/h>ratio)
 			{
@@ -179,8 +179,7 @@ namespace Album_Manager
 							Bitmap newImage = new Bitmap(Decimal.ToInt32(numWidth.Value),Decimal.ToInt32(numHeight.Value));
 							Rectangle cropRect = new Rectangle(x,y,width,height);  
 							Rectangle newRect = new Rectangle(0,0,Decimal.ToInt32(numWidth.Value),Decimal.ToInt32(numHeight.Value));
-							Graphics newGraphics = null;
-							newGraphics = Graphics.FromImage(newImage);
+							Graphics newGraphics = Graphics.FromImage(newImage);
 							newGraphics.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
 							newGraphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
 							newGraphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
@@ -188,13 +187,13 @@ namespace Album_Manager
 							newGraphics.Flush();
 							newGraphics.Dispose();
 							MemoryStream stream = new MemoryStream(64000);
-							ImageProc.SaveImageAsJPEGToStream(newImage,stream,Decimal.ToInt32(trackQuality.Value));
+							ImageProc.SaveImageAsJPEGToStream(newImage,stream,trackQuality.Value);
 							stream.Flush();
 							// Integer division, so 1500 bytes shows as 1 KB.
 							lblThumbPreview.Text = "Thumbnail preview - "+stream.Length/1024+" KB";
 							Image oldImage = pbPreview.Image;
 							pbPreview.Image = new Bitmap(stream);
-							if((object)oldImage!=null)
+							if(oldImage!=null)
 								oldImage.Dispose();
 							newImage.Dispose();
 						});
@@ -546,7 +545,7 @@ namespace Album_Manager
 			// The file is written under ExposeFolder\img, but the video keeps only the text as
 			// typed.
 			string filename = exposeFolder+"\\img\\"+txtThumbFile.Text;
-			ImageProc.SaveImageAsJPEG(newImage,filename,Decimal.ToInt32(trackQuality.Value));
+			ImageProc.SaveImageAsJPEG(newImage,filename,trackQuality.Value);
 			newImage.Dispose();
 			MainForm.mainForm.UpdateSelectedItemThumb();
 			// Stops the preview loop, which then disposes origCopy.

@@ -650,7 +650,7 @@ namespace Album_Manager
 			// create the folder for images if necessary
 			DirectoryInfo dInfo = new DirectoryInfo(destImagePath);
 			// Comes from the track bar, so it is always between 10 and 100.
-			UInt32 quality = Decimal.ToUInt32(trackQuality.Value);
+			UInt32 quality = (UInt32)trackQuality.Value;
 			if (!dInfo.Exists)
 				dInfo.Create();
 
@@ -725,7 +725,7 @@ namespace Album_Manager
 				progress++;
 				// Percentage of files done, truncated: after 3 of 8 files, 3 * 100 / 8 = 37.5
 				// shows as 37; the last file always gives 100.
-				this.Invoke((MethodInvoker)delegate { progressImporting.Value = (int)((float)progress * 100 / (float)files.Length); });
+				this.Invoke((MethodInvoker)delegate { progressImporting.Value = (int)((float)progress * 100 / files.Length); });
 
 				// Cancelling is checked only after a file is fully saved and added, so the file in
 				// progress is always finished before the loop stops.
