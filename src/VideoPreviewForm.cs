@@ -32,7 +32,6 @@ namespace Album_Manager
 
 			flashMovie.LoadMovie(0,Application.StartupPath + @"\playflv.swf");
 
-			Preferences.Preference("ExposeFolder");
 			foreach (VideoStream vs in video.streams)
 			{
 				cmbStreams.Items.Add(vs.bitrate.ToString() + " kbps");
@@ -175,10 +174,10 @@ namespace Album_Manager
 			// movieWidth and movieHeight are set only by the moviesize FSCommand and stay 0 until
 			// it arrives.
 			Bitmap bmpTrueVideo = new Bitmap(movieWidth, movieHeight);
-			int iposX = (int)(flashMovie.Size.Width - movieWidth) / 2;
+			int iposX = (flashMovie.Size.Width - movieWidth) / 2;
 			// The video is taken as centred in the player with the bottom 70 pixels left out; for
 			// a 600x470 player and a 320x240 movie the crop starts at (140, 80).
-			int iposY = (int)((flashMovie.Size.Height - 70) - movieHeight) / 2;
+			int iposY = ((flashMovie.Size.Height - 70) - movieHeight) / 2;
 			Rectangle rectSrc = new Rectangle(iposX, iposY, movieWidth, movieHeight);
 			Rectangle rectDest = new Rectangle(0, 0, movieWidth, movieHeight);
 			Graphics gTrueVideo = Graphics.FromImage(bmpTrueVideo);
@@ -189,11 +188,10 @@ namespace Album_Manager
 			bmpSystemScreen.Dispose();
 
 			// Create Thumb.
-			Preferences.Preference("ExposeFolder");
-			CreateVideoThumbForm projVideo = new CreateVideoThumbForm(bmpTrueVideo,video);
+			CreateVideoThumbForm createVideoThumbForm = new CreateVideoThumbForm(bmpTrueVideo,video);
 
 			// ShowDialog blocks, so the bitmap is disposed only after the thumbnail form closes.
-			projVideo.ShowDialog();
+			createVideoThumbForm.ShowDialog();
 			bmpTrueVideo.Dispose();
 		}
 
