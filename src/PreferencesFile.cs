@@ -64,8 +64,7 @@ namespace Album_Manager
 		/// </summary>
 		public static string Preference(string name)
 		{
-			string result = preferences[name] as string;
-			return result;
+			return preferences[name] as string;
 		}
 
 		public static void ReadPreferences()
@@ -122,7 +121,7 @@ namespace Album_Manager
 		public static void WritePreferences() 
 		{
 			string parent = (new DirectoryInfo(Application.UserAppDataPath).Parent).FullName;
-			DirectoryInfo di = new DirectoryInfo((new DirectoryInfo(Application.UserAppDataPath).Parent).FullName);
+			DirectoryInfo di = new DirectoryInfo(parent);
 			if (!di.Exists) di.Create();
 
 			string preferencesFilePath = parent + @"\" + preferencesFile;

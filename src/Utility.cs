@@ -4,7 +4,7 @@ using System.Windows.Forms;
 namespace Album_Manager
 {
 	/// <summary>
-	/// Handler signature for StoppedPlayingMP3; takes no arguments and returns nothing.
+	/// Called by Sound when an MP3 it plays ends by itself.
 	/// </summary>
 	public delegate void StoppedPlayingMP3();
 }
