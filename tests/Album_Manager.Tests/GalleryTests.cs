@@ -6,7 +6,7 @@ using Xunit;
 namespace Album_Manager.Tests
 {
 	/// <summary>
-	/// Jobs 2 and 3: loading a gallery in each layout and saving it back in 2.1.
+	/// Loading a gallery in each layout and saving it back in 2.1.
 	/// </summary>
 	public class GalleryTests
 	{

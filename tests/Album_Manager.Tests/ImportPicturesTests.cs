@@ -7,7 +7,7 @@ using Xunit;
 namespace Album_Manager.Tests
 {
 	/// <summary>
-	/// Job 7 (import pictures), job 12 (item details) and the first start's preferences.
+	/// Importing pictures, the item details and the first start's preferences.
 	/// </summary>
 	public class ImportPicturesTests
 	{

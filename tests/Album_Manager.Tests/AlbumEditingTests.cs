@@ -6,9 +6,9 @@ using Xunit;
 namespace Album_Manager.Tests
 {
 	/// <summary>
-	/// Jobs 4, 5, 6, 9, 10, 17 and 18 through the main window.
+	/// New, removed, renamed and dragged albums, item edits and quitting, through the main window.
 	/// </summary>
-	public class AlbumJobsTests
+	public class AlbumEditingTests
 	{
 		const string Gallery = @"<expose version=""2.1""><collection>
 	<collection><title>Trips</title></collection>
