@@ -1508,6 +1508,7 @@ namespace Album_Manager {
 				btnRemoveAudio.Enabled = photo.audiofile != "";
 				tbItemDescription.Text = photo.description;
 				tbItemDescription.Enabled = true;
+				btnPreviewVideo.Enabled = false;
 
 				string exposeFolder = Preferences.Preference("ExposeFolder");
 
@@ -1565,6 +1566,8 @@ namespace Album_Manager {
 				tbItemDescription.Text = video.description;
 				tbItemDescription.Enabled = true;
 				btnPreviewVideo.Enabled = true;
+				lblNormalPhotoSize.Text = "";
+				lblLargePhotoSize.Text = "";
 
 				string exposeFolder = Preferences.Preference("ExposeFolder");
 

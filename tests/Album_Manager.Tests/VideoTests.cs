@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Text;
@@ -107,7 +108,8 @@ namespace Album_Manager.Tests
 		{
 			string gallery;
 			MainForm main = TestUtil.ShowAlbum("Album", "<video><title>clip</title><video><stream bitrate=\"400\"><url>album/clip.flv</url></stream></video></video>" +
-				"<video><title>gone</title><video><stream bitrate=\"300\"><url>album/gone.flv</url></stream></video></video>", out gallery);
+				"<video><title>gone</title><video><stream bitrate=\"300\"><url>album/gone.flv</url></stream></video></video>" +
+				"<picture><title>still</title><image><url>album/still.jpg</url></image></picture>", out gallery);
 			WriteFlv(Path.Combine(gallery, "img/album/clip.flv"), 320, 240, 400);
 			string other = WriteFlv(gallery + "-src/hi.flv", 640, 480, 800);
 			ListView items = TestUtil.Get<ListView>(main, "lvItems");
@@ -165,9 +167,19 @@ namespace Album_Manager.Tests
 				preview.Close();
 			});
 			TestUtil.Click(main, "btnPreviewVideo");
+
+			// A click from the video onto the picture keeps an item under the pointer, so the
+			// details are not cleared in between; the picture turns the preview off itself.
+			Rectangle row = items.Items[2].Bounds;
+			Cursor.Position = items.PointToScreen(new Point(row.Left + 4, row.Top + 4));
+			items.Items[1].Selected = false;
+			items.Items[2].Selected = true;
+			Application.DoEvents();
+			bool previewAfterPicture = TestUtil.Get<Button>(main, "btnPreviewVideo").Enabled;
 			main.Close();
 			if (error[0] != null) throw error[0];
 
+			Assert.False(previewAfterPicture);
 			Assert.Equal(new string[] { "400 kbps", "320 x 240  @ 400 kbps" }, listed);
 			Assert.Contains("only video stream", refused[0]);
 			Assert.Equal("album/hi.flv", defaultDest);
